@@ -536,7 +536,7 @@ namespace Numerograph.Controls
 
         /// <summary>A circle with a solid fill (none when transparent) and a stroke.</summary>
         internal static Ellipse GemCircle(Canvas c, double cx, double cy, double r,
-            Color fill, Color stroke, double thick, DoubleCollection dash = null)
+            Color fill, Color stroke, double thick = 0, DoubleCollection dash = null)
         {
             var el = new Ellipse {
                 Width = r * 2, Height = r * 2,

@@ -25,13 +25,14 @@ namespace Numerograph.Controls
         /// </summary>
         internal static string PcSpaced(string s, bool wide = true) { return string.IsNullOrEmpty(s) ? s : string.Join(wide ? "\u2009" : "\u200A", s.Select(ch => ch.ToString())); }
 
-        internal static TextBlock PcText(Canvas c, double x, double y, string s, double size, Color col, int anchor = 1, bool italic = false, FontFamily ff = null, bool bold = false)
+        internal static TextBlock PcText(Canvas c, double x, double y, string s, double size, Color col, int anchor = 1, bool italic = false, FontFamily font = null, bool bold = false, bool glow = false)
         {
             // An empty or null string adds nothing and returns null, so callers that set an Effect
             // must check the result for null, as LsPersonGrid and LsCompass do.
             if (string.IsNullOrEmpty(s)) return null;
-            var tb = PcBlock(size, italic, ff, bold);
+            var tb = PcBlock(size, italic, font, bold);
             tb.Foreground = B(col);
+            if (glow) tb.Effect = PcGlow(col, 12, 0.8);
             tb.Text = s;
             PcPlace(c, tb, x, y, anchor);
             return tb;

@@ -214,7 +214,7 @@ namespace Numerograph.Controls
             c.Children.Add(r); return r;
         }
 
-        private static Ellipse LeafCircle(Canvas c, double cx, double cy, double r, Color? fill, Color? stroke, double thick)
+        private static Ellipse LeafCircle(Canvas c, double cx, double cy, double r, Color? fill, Color? stroke = null, double thick = 0)
         {
             var e = new Ellipse
             {
@@ -421,9 +421,11 @@ namespace Numerograph.Controls
             c.Children.Add(p); return p;
         }
 
-        public static T PynGlow<T>(T e, Color col, double blur = 14, double opacity = 0.75) where T : UIElement
+        // T is constrained to class, not UIElement: a WPF type in a constraint is loaded with the class,
+        // and the Systems call Schemes (PynCap, the data rows) where WPF may not load.
+        public static T PynGlow<T>(T e, Color col, double blur = 14, double opacity = 0.75) where T : class
         {
-            if (e != null) e.Effect = new DropShadowEffect { BlurRadius = blur, ShadowDepth = 0, Color = col, Opacity = opacity };
+            if (e is UIElement u) u.Effect = new DropShadowEffect { BlurRadius = blur, ShadowDepth = 0, Color = col, Opacity = opacity };
             return e;
         }
 

@@ -20,7 +20,7 @@ public sealed class AnkaJyotish : NumSystem
     /// Slot 0 is empty so numbers 1–9 index the table directly. Every graha table here follows the
     /// same layout.
     /// </summary>
-    private static readonly string[] Graha =
+    internal static readonly string[] Graha =
         { "", "Солнце", "Луна", "Юпитер", "Раху", "Меркурий", "Венера", "Кету", "Сатурн", "Марс" };
     private static readonly string[] Week =
         { "воскресенье", "понедельник", "вторник", "среда", "четверг", "пятница", "суббота" };
@@ -31,15 +31,15 @@ public sealed class AnkaJyotish : NumSystem
     private static readonly int[] WeekN = { 1, 2, 9, 5, 3, 6, 8 }; // вс пн вт ср чт пт сб
 
     /// Дружба и вражда граха.
-    private static readonly int[][] Friends = {
+    internal static readonly int[][] Friends = {
         null, new[]{2,3,9}, new[]{1,5}, new[]{1,2,7,9}, new[]{5,6,8}, new[]{1,4,6},
         new[]{4,5,7,8}, new[]{3,6,9}, new[]{4,5,6}, new[]{1,2,3,7}};
-    private static readonly int[][] Enemies = {
+    internal static readonly int[][] Enemies = {
         null, new[]{4,6,7,8}, new[]{4,7}, new[]{5,6}, new[]{1,2,9}, new[]{2},
         new[]{1,2}, new[]{1,2}, new[]{1,2,9}, new[]{4,5}};
 
     /// Символы граха по числам 1–9.
-    private static readonly string[] Sym =
+    internal static readonly string[] Sym =
         { "", "☉", "☽", "♃", "☊", "☿", "♀", "☋", "♄", "♂" };
 
     /// Отношение между двумя граха.

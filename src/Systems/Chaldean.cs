@@ -111,12 +111,12 @@ namespace Numerograph.Systems
         /// Index 0 is an empty placeholder, so a number 1..9 indexes its planet directly. Indexing
         /// with 0 gives an empty string rather than an exception.
         /// </summary>
-        static readonly string[] Planet =
+        internal static readonly string[] Planet =
         {
             "", "☉ Солнце", "☽ Луна", "♃ Юпитер", "♅ Уран", "☿ Меркурий", "♀ Венера", "♆ Нептун", "♄ Сатурн", "♂ Марс",
         };
-        static readonly string[] PlanetShort = { "", "☉", "☽", "♃", "♅", "☿", "♀", "♆", "♄", "♂" };
-        static readonly string[] MonthGen =
+        internal static readonly string[] PlanetShort = { "", "☉", "☽", "♃", "♅", "☿", "♀", "♆", "♄", "♂" };
+        internal static readonly string[] MonthGen =
         {
             "", "января", "февраля", "марта", "апреля", "мая", "июня",
                 "июля", "августа", "сентября", "октября", "ноября", "декабря",

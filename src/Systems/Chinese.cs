@@ -27,8 +27,8 @@ namespace Numerograph.Systems
 
         public override Field[] Fields => new[] { Han, Strokes, Digits, Field.Date };
 
-        static readonly string[] Wu = { "水", "木", "木", "火", "火", "土", "土", "金", "金", "水" };   // 0-9
-        static readonly string[] WuRu = { "Вода", "Дерево", "Дерево", "Огонь", "Огонь", "Земля", "Земля", "Металл", "Металл", "Вода" };
+        internal static readonly string[] Wu = { "水", "木", "木", "火", "火", "土", "土", "金", "金", "水" };   // 0-9
+        internal static readonly string[] WuRu = { "Вода", "Дерево", "Дерево", "Огонь", "Огонь", "Земля", "Земля", "Металл", "Металл", "Вода" };
 
         /// <summary>
         /// Tokens that are not numbers, and numbers below 1, are dropped silently. "5 x 0 9" gives

@@ -20,7 +20,7 @@ public sealed class Gematria : NumSystem
     /// Values pair with Alefbet by index: entries 1–9 are units, 10–18 tens and 19–21 hundreds, so
     /// both arrays must stay 22 long and in the same order.
     /// </summary>
-    private static readonly int[] Std = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100, 200, 300, 400 };
+    internal static readonly int[] Std = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100, 200, 300, 400 };
     /// <summary>
     /// Final forms map to their base letter, so ך counts as כ (20), not as the final-form value
     /// 500.

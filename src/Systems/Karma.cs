@@ -18,7 +18,7 @@ public sealed class Karma : NumSystem
     /// <summary>
     /// Only these four sums count as debts, and DebtName depends on this exact set.
     /// </summary>
-    private static readonly int[] Debts = { 13, 14, 16, 19 };
+    internal static readonly int[] Debts = { 13, 14, 16, 19 };
     private static readonly string[] Place = { "пути", "выражения", "души", "личности", "дня рождения" };
     /// <summary>
     /// These names fill the debt card text, while Place fills the wheel note; both arrays index the

@@ -3,8 +3,8 @@ using System.Windows; using System.Windows.Controls; using System.Windows.Media;
 using Numerograph.Core; using Numerograph.Controls;
 namespace Numerograph.Systems {
     public sealed class LoShu : NumSystem {
-        static readonly int[] Layout = { 4,9,2, 3,5,7, 8,1,6 };
-        static readonly int[][] Arrows = { new[]{4,9,2}, new[]{3,5,7}, new[]{8,1,6},
+        internal static readonly int[] Layout = { 4,9,2, 3,5,7, 8,1,6 };
+        internal static readonly int[][] Arrows = { new[]{4,9,2}, new[]{3,5,7}, new[]{8,1,6},
                                            new[]{4,3,8}, new[]{9,5,1}, new[]{2,7,6}, new[]{4,5,6}, new[]{2,5,8} };
         static readonly string[] ArrowName = { "Плоскость разума 4-9-2","Плоскость чувства 3-5-7","Плоскость практики 8-1-6",
                                                "Плоскость мысли 4-3-8","Плоскость воли 9-5-1","Плоскость действия 2-7-6",

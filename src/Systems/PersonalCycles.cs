@@ -23,7 +23,7 @@ namespace Numerograph.Systems
             "июль", "август", "сентябрь", "октябрь", "ноябрь", "декабрь"
         };
 
-        private static readonly string[] MonthsShort =
+        internal static readonly string[] MonthsShort =
         {
             "", "янв", "фев", "мар", "апр", "май", "июн",
             "июл", "авг", "сен", "окт", "ноя", "дек"
