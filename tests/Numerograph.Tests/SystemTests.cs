@@ -29,7 +29,7 @@ namespace Numerograph.Tests
             var r = Run.Compute(2, Name, (Field.Latin, "Nikola Tesla"), Date);
             Assert.Equal("35", r.Tile("Составное").Value);
             Assert.Equal("разлад", r.Tile("Лад").Value);
-            Assert.NotEmpty(r.Card("Имя 8 ♄ · рождение 1 ☉").Text);
+            Assert.Equal(Run.System(2).Book.Find("Число имени и число рождения", "Имя 8 ♄ · рождение 1 ☉"), r.Card("Имя 8 ♄ · рождение 1 ☉").Text);
             Assert.Throws<NeedInput>(() => Run.Compute(2, Date));
         }
 
@@ -115,7 +115,7 @@ namespace Numerograph.Tests
         public void Gematria()
         {
             // נ50 י10 ק100 ו6 ל30 ה5 = 201, ט9 ס60 ל30 ה5 = 104: 305 → 8.
-            var r = Run.Compute(8, Name, (new Field("gematria.he", "", "", ""), "ניקולה טסלה"), Date);
+            var r = Run.Compute(8, Name, (Run.System(8).Fields[1], "ניקולה טסלה"), Date);
             Assert.Equal("305", r.Tile("Простое").Value);
             Assert.Equal("8", r.Tile("Малое").Value);
             Assert.Equal("107", r.Tile("Порядковое").Value);
@@ -148,7 +148,7 @@ namespace Numerograph.Tests
         public void Chinese()
         {
             // Family 10+12+9 = 31 (heaven), given 5+5+9 = 19 (earth), man 9+5 = 14: wood, fire, water.
-            var r = Run.Compute(11, (new Field("chinese.strokes", "", "", ""), "5 5 9 · 10 12 9"), Date);
+            var r = Run.Compute(11, (Run.System(11).Fields[1], "5 5 9 · 10 12 9"), Date);
             Assert.Equal(new[] { "31", "14", "19", "36", "50" },
                 new[] { "天  небо", "人  человек", "地  земля", "外  внешнее", "总  целое" }.Select(c => r.Tile(c).Value));
             Assert.Equal(Run.System(11).Book.Entry("Три основы", "木火水").Text, r.Card("木火水").Text);

@@ -12,8 +12,8 @@ namespace Numerograph.Tests
     /// </summary>
     public class VolumeTests
     {
-        private static readonly Field Hebrew = new Field("gematria.he", "", "", "");
-        private static readonly Field Strokes = new Field("chinese.strokes", "", "", "");
+        private static readonly Field Hebrew = Run.System(8).Fields[1];
+        private static readonly Field Strokes = Run.System(11).Fields[1];
 
         private static IEnumerable<DateTime> Days(int fromYear, int toYear, int step = 1)
         {
