@@ -185,8 +185,7 @@ namespace Numerograph.Controls
             // A word takes its letters' cells, or the width of its sum when that is wider.
             var blocks = rows.Select(row => row.Words.Select(word =>
             {
-                int sum = word.Sum(t => t.Item2), root = sum;
-                while (root > 9 && !masters.Contains(root)) root = root.ToString().Sum(ch => ch - '0');
+                int sum = word.Sum(t => t.Item2), root = Numerograph.Core.Num.Reduce(sum);
                 string text = root == sum ? sum.ToString() : sum + " → " + root;
                 return Tuple.Create(Math.Max(word.Count * cell, PynWidth(text, 13, false, true) + 6), text, masters.Contains(root));
             }).ToList()).ToList();
