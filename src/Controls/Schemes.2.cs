@@ -46,13 +46,23 @@ namespace Numerograph.Controls
                 // starting from x = 30 on the canvas.
                 for (int i = 0; i < n; i++) { cx[i] = x + w[i] / 2 - margin; x += w[i] + 30; }
             }
-            else for (int i = 1; i < n; i++)
+            else
             {
-                // Moves a block right only when it would overlap the block before it, keeping 30px
-                // between edges. The pass goes left to right, so each shift carries on to the
-                // blocks that follow.
-                double r = cx[i - 1] + w[i - 1] / 2 + 30 + w[i] / 2;
-                if (cx[i] < r) cx[i] = r;
+                for (int i = 0; i < w.Length; i++)
+                {
+                    // Moves a block right only when it would overlap the block before it, or cross
+                    // the 30px left padding, keeping 30px between edges. The pass goes left to
+                    // right, so each shift carries on to the blocks that follow.
+                    double r = (i == 0 ? 30 : cx[i - 1] + w[i - 1] / 2 + 30) + w[i] / 2;
+                    if (cx[i] < r) cx[i] = r;
+                }
+                // The same from the right: a block past the 30px right padding, or over the block
+                // after it, moves left. The row fits the template, so none is pushed past the left.
+                for (int i = w.Length - 1; i >= 0; i--)
+                {
+                    double l = (i == w.Length - 1 ? 730 : cx[i + 1] - w[i + 1] / 2 - 30) - w[i] / 2;
+                    if (cx[i] > l) cx[i] = l;
+                }
             }
 
             var c = New(canvasW, 470);

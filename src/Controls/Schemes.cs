@@ -241,7 +241,7 @@ namespace Numerograph.Controls
                    rw = AnkaRelation(mul, nam, look);
             // A number's circle turns Rose when any link touching it is hostile. The mul circle
             // always stays Gold.
-            Color wire = Gold, wireB = rm == "вражда" ? Rose : Gold,
+            Color wire = Gold, wireB = rm == "вражда" || rn == "вражда" ? Rose : Gold,
                   wireNm = rw == "вражда" || rn == "вражда" ? Rose : Gold;
             AnkaLink(ink, 228, 282, 160, rm);
             AnkaLink(ink, 438, 492, 160, rn);
