@@ -29,7 +29,7 @@ namespace Numerograph.Core
         public DateTime? Date(string key)
         {
             return DateTime.TryParseExact(Text(key), DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
-                ? d : (DateTime?)null;
+                ? d : null;
         }
 
         public string NeedText(Field f)

@@ -175,8 +175,8 @@ public sealed class AnkaJyotish : NumSystem
         var letters = Num.Letters(name);
         // The title shows the name as entered, even when the Latin spelling was used for the
         // count.
-        var nameHonest = p.Text(Field.Name.Key); if (nameHonest.Length == 0) nameHonest = name;
-        var title = nameHonest + " · " + d.ToString("dd.MM.yyyy");
+        var shownName = p.Text(Field.Name.Key); if (shownName.Length == 0) shownName = name;
+        var title = shownName + " · " + d.ToString("dd.MM.yyyy");
         var lines = FigureLines(name, mul, dow, weekNum, vedicDow, vedicNum);
         var arc = ArcText(mul, nam);
         var mulTrace = Num.Trace(d.Day, Num.NoMasters);
@@ -226,12 +226,12 @@ public sealed class AnkaJyotish : NumSystem
         var goodYears = new List<int>();
         var badYears = new List<int>();
         // The range is inclusive and covers 91 years starting with the birth year.
-        for (int yoff = year0; yoff <= year0 + 90; yoff++)
+        for (int year = year0; year <= year0 + 90; year++)
         {
-            var ys = Num.ReduceSimple(Num.DigitSum(yoff));
-            if (ys == mul || ys == bhag) goodYears.Add(yoff);
+            var ys = Num.ReduceSimple(Num.DigitSum(year));
+            if (ys == mul || ys == bhag) goodYears.Add(year);
             // This check is independent of the one above, so a year can fall into both lists.
-            if (Look(mul, ys) == "враг") badYears.Add(yoff);
+            if (Look(mul, ys) == "враг") badYears.Add(year);
         }
         // Only the first 12 years of each list are shown.
         r.Note($"Годы мулянка и бхагьянка: {string.Join(" ", goodYears.Take(12))}");

@@ -137,7 +137,6 @@ namespace Numerograph.Systems
             // single number would then be 0, which has no planet, so the run stops here.
             if (primary.Compound == 0) throw new NeedInput("В имени не нашлось звучащих букв халдейской таблицы.");
 
-            int day = d.Day;
             // The day stays compound, up to 31, for the ladder and book lookups. Only the reduced
             // value picks the planet. For example, day 28 gives 10 and then 1.
             int dayN = Num.ReduceSimple(d.Day);
@@ -148,12 +147,12 @@ namespace Numerograph.Systems
             var r = new Reading();
             string ladHead = unison ? "согласие" : related ? "в ладу" : "не в ладу";
             r.Portrait("Рисунок 2. Халдейский круг планет", () =>
-                Controls.Schemes.ChdPlanetWheel(nameN, dayN,
+                Schemes.ChdPlanetWheel(nameN, dayN,
                     "золотом — имя " + nameN + " " + Planet[nameN] + " и рождение " + dayN + " " + Planet[dayN] + " — " + ladHead));
             r.Tiles(
                 new Tile("Составное", primary.Compound.ToString(), TitleComp(primary.Compound)),
                 new Tile("Имя", nameN + "  " + PlanetShort[nameN], Planet[nameN]),
-                new Tile("Рождение", dayN + "  " + PlanetShort[dayN], "день " + d.Day + (d.Day > 9 ? " · составное " + day : "")),
+                new Tile("Рождение", dayN + "  " + PlanetShort[dayN], "день " + d.Day + (d.Day > 9 ? " · составное " + d.Day : "")),
                 new Tile("Лад", unison ? "согласие" : related ? "лад" : "разлад",
                     unison ? "одно число" : related ? "родственные планеты" : "чужие числа"));
 
@@ -161,13 +160,13 @@ namespace Numerograph.Systems
             // Letters from both spellings are highlighted in the table, including unmapped
             // characters. The table draws only what it knows.
             foreach (string w in Num.Words(name + " " + latin)) foreach (char c in w) used.Add(c);
-            r.Visual("Рисунок 1. Халдейская таблица", () => Controls.Schemes.ChdLetterTable(used, nameN, dayN));
+            r.Visual("Рисунок 1. Халдейская таблица", () => Schemes.ChdLetterTable(used, nameN, dayN));
 
             string primaryText = latin.Length > 0 ? latin : name;
-            string ladderNote = "золотом — составное имени " + primary.Compound + (TitleComp(primary.Compound) is { } nn ? " «" + nn + "»" : "") +
+            string ladderNote = "золотом — составное имени " + primary.Compound + (TitleComp(primary.Compound) is { } title ? " «" + title + "»" : "") +
                 (d.Day >= 10 ? ";  пунктиром — день рождения " + d.Day : "");
             r.Visual("Рисунок 3. Лестница составных чисел", () =>
-                Controls.Schemes.ChdLadder(primary.Compound, d.Day >= 10 ? d.Day : 0, nameN, ladderNote));
+                Schemes.ChdLadder(primary.Compound, d.Day >= 10 ? d.Day : 0, nameN, ladderNote));
             r.Visual("Рисунок 4. Имя по халдейскому счёту", () =>
                 Example(primaryText, latin.Length > 0 && name.Length > 0 ? name : null, d, primary, nameN, dayN));
 
@@ -186,7 +185,7 @@ namespace Numerograph.Systems
             r.Card(b.Entry("Составные числа от 10 до 52", primary.Compound + " —"), Tone.Gold);
             // A one-digit day has no compound entry, so this card is only added for days 10 and
             // above.
-            if (d.Day >= 10) r.Card(b.Entry("Составные числа от 10 до 52", day + " —"), Tone.Emerald, "Составное число дня " + day);
+            if (d.Day >= 10) r.Card(b.Entry("Составные числа от 10 до 52", d.Day + " —"), Tone.Emerald, "Составное число дня " + d.Day);
             r.Card(b.Entry("Число имени и число рождения", "Имя " + nameN + " " + PlanetShort[nameN] + " · рождение " + dayN + " " + PlanetShort[dayN]), Tone.Emerald);
 
             if (latin.Length > 0 && name.Length > 0)
@@ -262,20 +261,20 @@ namespace Numerograph.Systems
                 // These are the decimal digits of the compound, shown as an explicit sum. For
                 // example, 43 gives 4 + 3 = 7, and 39 gives 3 + 9 = 12, then 3.
                 int[] digs = comp0.ToString().Select(ch => ch - '0').ToArray();
-                int digits = digs.Sum();
-                compSum += " → " + string.Join(" + ", digs) + " = " + digits;
-                while (digits > 9) { digits = Num.DigitSum(digits); compSum += " → " + digits; }
+                int digitSum = digs.Sum();
+                compSum += " → " + string.Join(" + ", digs) + " = " + digitSum;
+                while (digitSum > 9) { digitSum = Num.DigitSum(digitSum); compSum += " → " + digitSum; }
             }
 
             string compNote = TitleComp(comp0) is { } ct ? comp0 + " — «" + ct + "»" : "";
             string nameNote = nameN + " — " + Planet[nameN];
             string birthNote = "рождение " + d.Day + " " + MonthGen[d.Month];
-            string dayWord = Controls.Schemes.ChdLadderName(d.Day) is { } dw ? d.Day + " " + dw.Split(' ')[0] + " → " + dayN + " " + PlanetShort[dayN]
-                                                                              : d.Day + " → " + Planet[dayN];
+            string dayWord = Schemes.ChdLadderName(d.Day) is { } dw ? d.Day + " " + dw.Split(' ')[0] + " → " + dayN + " " + PlanetShort[dayN]
+                                                                      : d.Day + " → " + Planet[dayN];
 
             // Подпись: первая буква имени и последнее слово
             string dotWord = null, dotCalc = null, dot = "";
-            bool dotSame = false;
+            bool dotRelated = false;
             // A signature needs a first word and a last word that are different. For example, a
             // first-letter value of 1 plus a surname sum of 20 gives 21, then 3.
             if (words.Count >= 2)
@@ -283,32 +282,32 @@ namespace Numerograph.Systems
                 var last = words[words.Count - 1];
                 // Values is never empty, because Word returns null in that case. The first entry
                 // is the value of the first counted letter, which may be 0.
-                int x1 = words[0].Values[0];
-                int x = x1 + last.Sum;
-                int dotSingle = Num.ReduceSimple(x);
-                dotWord = "подпись «" + words[0].Text[0] + ". " + Controls.Schemes.PynCap(last.Text) + "»";
-                dotCalc = x1 + " + " + last.Sum + " = " + Num.Trace(x, Num.NoMasters) + " " + PlanetShort[dotSingle];
-                dotSame = Related(dotSingle, dayN);
+                int firstValue = words[0].Values[0];
+                int dotSum = firstValue + last.Sum;
+                int dotSingle = Num.ReduceSimple(dotSum);
+                dotWord = "подпись «" + words[0].Text[0] + ". " + Schemes.PynCap(last.Text) + "»";
+                dotCalc = firstValue + " + " + last.Sum + " = " + Num.Trace(dotSum, Num.NoMasters) + " " + PlanetShort[dotSingle];
+                dotRelated = Related(dotSingle, dayN);
                 dot = ";  подпись " + dotSingle + " " + PlanetShort[dotSingle] + " и рождение " + dayN + " " + PlanetShort[dayN] + " — " + LadWord(dotSingle, dayN);
             }
 
             string ladWord = "имя " + nameN + " " + PlanetShort[nameN] + " и рождение " + dayN + " " + PlanetShort[dayN]
                            + " — " + LadWord(nameN, dayN) + dot;
 
-            string other2 = "";
+            string altLine = "";
             if (!string.IsNullOrEmpty(other))
             {
                 string[] o = Num.Words(other);
                 // With three or more Cyrillic words, the first and last are taken as name and
                 // surname, and the full line adds the middle word or words.
-                if (o.Length >= 3) other2 = "по-русски: " + WordsLine(new[] { o[0], o[o.Length - 1] }, true) +
+                if (o.Length >= 3) altLine = "по-русски: " + WordsLine(new[] { o[0], o[o.Length - 1] }, true) +
                     ";  с отчеством: " + WordsLine(o, false);
-                else if (o.Length > 0) other2 = "по-русски: " + WordsLine(o, true);
+                else if (o.Length > 0) altLine = "по-русски: " + WordsLine(o, true);
             }
 
-            return Controls.Schemes.ChdExample(
+            return Schemes.ChdExample(
                 string.Join(" ", origWords) + " ПО ХАЛДЕЙСКОМУ СЧЁТУ",
-                words, compSum, compNote, nameNote, birthNote, dayWord, dotWord, dotCalc, dotSame, ladWord, other2);
+                words, compSum, compNote, nameNote, birthNote, dayWord, dotWord, dotCalc, dotRelated, ladWord, altLine);
         }
 
         static string LadWord(int a, int b) => a == b ? "в согласии" : (Related(a, b) ? "в ладу" : "не в ладу");

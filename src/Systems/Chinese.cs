@@ -42,7 +42,7 @@ namespace Numerograph.Systems
         /// Only the last digit chooses the element, so 31 gives the same element as 1. Math.Abs
         /// keeps a negative value inside the 0–9 table.
         /// </summary>
-        static string Elem(int n) { int r = Math.Abs(n) % 10; return Wu[r]; }
+        static string Elem(int n) { return Wu[Math.Abs(n) % 10]; }
 
         /// Иероглифы режем по текстовым элементам Юникода, а не по отдельным кодам.
         static string[] HanChars(string s)
@@ -72,7 +72,7 @@ namespace Numerograph.Systems
             if (family.Length == 0 && given.Length >= 2) { family = given; given = new int[0]; }
 
             int tian = family.Sum();                       // небо — сумма фамилии
-            int di   = given.Length == 0 ? 0 : given.Sum();   // земля — сумма имени
+            int di   = given.Sum();                        // земля — сумма имени
             // Man is the last family stroke count plus the first given stroke count. With the
             // sample input "5 5 9 · 10 12 9", heaven = 31, earth = 19, man = 9 + 5 = 14, whole =
             // 50 and outer = 36.
@@ -101,12 +101,12 @@ namespace Numerograph.Systems
                     new Tile("总  целое", sum.ToString()));
 
             // иероглифы имени и фамилии — для подписей на рисунках
-            var nums = p.Text(Han.Key).Split(new[] { '·', '・', '.', ' ', '|', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            var hanParts = p.Text(Han.Key).Split(new[] { '·', '・', '.', ' ', '|', '/' }, StringSplitOptions.RemoveEmptyEntries);
             // The character split follows the stroke split. When no given name was parsed, all
             // written parts are joined and labelled as the family name.
-            var givChars = nums.Length >= 2 && given.Length > 0 ? HanChars(nums[0]) : new string[0];
-            var famChars = nums.Length >= 2 && given.Length > 0 ? HanChars(nums[1])
-                                                                : HanChars(string.Concat(nums));
+            var givChars = hanParts.Length >= 2 && given.Length > 0 ? HanChars(hanParts[0]) : new string[0];
+            var famChars = hanParts.Length >= 2 && given.Length > 0 ? HanChars(hanParts[1])
+                                                                    : HanChars(string.Concat(hanParts));
             string hanTitle = string.Concat(famChars)
                             + (givChars.Length > 0 ? " " + string.Concat(givChars) : "");
 
@@ -128,31 +128,31 @@ namespace Numerograph.Systems
             // sequences come before shorter ones, so "1856" sorts above "18".
             combos = combos.OrderBy(x => x.Item2.Length == 0 ? 1 : 0).ThenByDescending(x => x.Item1.Length).ToList();
 
-            int a5 = Grid81(tian), a6 = Grid81(ren), a7 = Grid81(di), a8 = Grid81(wai), a9 = Grid81(sum);
+            int gridTian = Grid81(tian), gridRen = Grid81(ren), gridDi = Grid81(di), gridWai = Grid81(wai), gridSum = Grid81(sum);
 
             r.Portrait("Рисунок 3. Три основы · пять стихий",
                 () => Controls.Schemes.CnWuXing(tian, ren, di, hanTitle));
             r.Visual("Рисунок 1. Круг десяти цифр",
                 () => Controls.Schemes.CnDigitCircle(digits, combos));
             r.Visual("Рисунок 2. Восемьдесят одно число черт",
-                () => Controls.Schemes.Cn81(new[] { a5, a6, a7, a8, a9 }));
+                () => Controls.Schemes.Cn81(new[] { gridTian, gridRen, gridDi, gridWai, gridSum }));
 
             r.Visual("Рисунок 4. Пять решёток имени",
                 () => Controls.Schemes.CnFiveGrids(famChars, family, givChars, given,
                                                    tian, ren, di, wai, sum, hanTitle));
 
-            string f = Elem(tian) + Elem(ren) + Elem(di);
+            string threeBases = Elem(tian) + Elem(ren) + Elem(di);
             r.Calc("Решётки",
-                ((p.Text(Han.Key) + "\n").TrimStart()) + "фамилия " + string.Join("+", family.Select(x => x.ToString()))
+                (p.Text(Han.Key) + "\n").TrimStart() + "фамилия " + string.Join("+", family.Select(x => x.ToString()))
                 + " = " + tian + "\nимя      " + string.Join("+", given.Select(x => x.ToString()))
                 + " = " + di + "\n天 " + tian + "  人 " + family.LastOrDefault() + "+" + (given.Length > 0 ? given[0].ToString() : "0") + " = " + ren
-                + "  地 " + di + "  总 " + sum + "  外 " + wai + "\n三才  " + f);
+                + "  地 " + di + "  总 " + sum + "  外 " + wai + "\n三才  " + threeBases);
             // Book keys are "n ·", so the lookup needs the wrapped 1–81 value, while the card
             // shows the raw sum.
             r.Card(book.Entry("Восемьдесят одно число черт", Grid81(tian) + " ·"), Tone.Gold, "Небо " + tian);
             r.Card(book.Entry("Восемьдесят одно число черт", Grid81(ren) + " ·"), Tone.Emerald, "Человек " + ren);
             r.Card(book.Entry("Восемьдесят одно число черт", Grid81(di) + " ·"), Tone.Rose, "Земля " + di);
-            r.Card(book.Entry("Три основы", f), Tone.Gold);
+            r.Card(book.Entry("Три основы", threeBases), Tone.Gold);
 
             if (digits.Length > 0)
             {

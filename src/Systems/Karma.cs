@@ -59,7 +59,7 @@ public sealed class Karma : NumSystem
         foreach (var w in Num.Words(text))
         {
             var ls = new List<Tuple<char, int, bool>>();
-            var vw = 0; var gl = 0; var sg = 0;
+            var wordSum = 0; var gl = 0; var sg = 0;
             for (var i = 0; i < w.Length; i++)
             {
                 var v = Pythagorean.Value(w[i]);
@@ -68,20 +68,20 @@ public sealed class Karma : NumSystem
                 if (v == 0) continue;
                 var vowel = Pythagorean.Vowel(w, i);
                 ls.Add(Tuple.Create(w[i], v, vowel));
-                vw += v;
+                wordSum += v;
                 if (vowel) gl += v; else sg += v;
             }
             // A word with no counted letters is dropped, so the expression, soul and personality
             // lists stay aligned index by index.
             if (ls.Count == 0) continue;
-            s.Words.Add(ls); s.Sums.Add(vw); duh.Add(gl); lich.Add(sg);
+            s.Words.Add(ls); s.Sums.Add(wordSum); duh.Add(gl); lich.Add(sg);
         }
         // The "all letters" total is added only when there are several words, since for one word
         // it would equal the word sum.
-        var withWord = s.Sums.Count > 1;
-        s.Line1 = "Выражение: " + ByWords(s.Sums) + (withWord ? ";  все буквы " + Num.Trace(s.Sums.Sum()) : "");
-        s.Line2 = "Душа: " + ByWords(duh) + (withWord ? " (все гласные " + Num.Trace(duh.Sum()) + ")" : "")
-            + ";  личность: " + ByWords(lich) + (withWord ? " (все согласные " + Num.Trace(lich.Sum()) + ")" : "");
+        var severalWords = s.Sums.Count > 1;
+        s.Line1 = "Выражение: " + ByWords(s.Sums) + (severalWords ? ";  все буквы " + Num.Trace(s.Sums.Sum()) : "");
+        s.Line2 = "Душа: " + ByWords(duh) + (severalWords ? " (все гласные " + Num.Trace(duh.Sum()) + ")" : "")
+            + ";  личность: " + ByWords(lich) + (severalWords ? " (все согласные " + Num.Trace(lich.Sum()) + ")" : "");
         return s;
     }
 
@@ -127,7 +127,7 @@ public sealed class Karma : NumSystem
         var dob8 = Num.DateDigits(dob);
         var path = dob8.Sum();
         var pathNumber = Num.Reduce(path);
-        var byDay = dob.Day;
+        var day = dob.Day;
         var sources = new[]
         {
             path,
@@ -145,8 +145,8 @@ public sealed class Karma : NumSystem
         Hunt(sources[4], debts[3], seen[3]);
         // A birthday of 13, 14, 16 or 19 is itself the debt; other days above 9 are searched by
         // Hunt, and days from 1 to 9 have none.
-        if (Array.IndexOf(Debts, byDay) >= 0) debts[4].Add(byDay);
-        else Hunt(byDay, debts[4], seen[4]);
+        if (Array.IndexOf(Debts, day) >= 0) debts[4].Add(day);
+        else Hunt(day, debts[4], seen[4]);
 
         // долг в самих словах имени
         var inWord = new List<string>();
@@ -171,7 +171,7 @@ public sealed class Karma : NumSystem
         foreach (var d in dob8) if (d > 0) dateHas[d]++;
         var lessons = new List<int>();
         var doubles = new List<int>();
-        var nameless = new List<int>();
+        var passions = new List<int>();
         var maxF = 0;
         for (var d = 1; d <= 9; d++)
         {
@@ -186,7 +186,7 @@ public sealed class Karma : NumSystem
         // When no digit occurs in the name at all, no hidden passion is reported.
         if (maxF > 0)
             for (var d = 1; d <= 9; d++)
-                if (force[d] == maxF) nameless.Add(d);
+                if (force[d] == maxF) passions.Add(d);
         // The subconscious self is 9 minus the number of lessons, but never below 3.
         var subconscious = Math.Max(9 - lessons.Count, 3);
         var b = Book;
@@ -207,14 +207,14 @@ public sealed class Karma : NumSystem
 
         var latin = p.Text(Field.Latin.Key);
         // место пути: если долг дала только сумма чисел даты, показывается она, иначе полная сумма цифр
-        var byDay2 = Num.Reduce(dob.Day) + Num.Reduce(dob.Month) + Num.Reduce(Num.DigitSum(dob.Year));
+        var pathByParts = Num.Reduce(dob.Day) + Num.Reduce(dob.Month) + Num.Reduce(Num.DigitSum(dob.Year));
         var fullD = new List<int>();
         Hunt(path, fullD, new HashSet<int>());
         // When the full digit sum holds no debt but place 0 does, the debt came from the alternate
         // sum, so that sum is the one shown.
-        var valPath = fullD.Count == 0 && debts[0].Count > 0 ? Num.Trace(byDay2) : Num.Trace(path);
+        var valPath = fullD.Count == 0 && debts[0].Count > 0 ? Num.Trace(pathByParts) : Num.Trace(path);
         var placeValues = new[] { valPath, Num.Trace(cn.All), Num.Trace(cn.Vowels),
-            Num.Trace(cn.Consonants), Num.Trace(byDay) };
+            Num.Trace(cn.Consonants), Num.Trace(day) };
         var sections = new List<Schemes.KrmNameSection> { Section("По-русски", name) };
         if (Pythagorean.CountName(latin).All > 0) sections.Add(Section("Латиницей", latin));
         var forceRows = new List<Schemes.KrmForceRow> { ForceRow(name, dateHas) };
@@ -228,7 +228,7 @@ public sealed class Karma : NumSystem
                 new Tile("Личность",     Num.Master(cn.Personality),      debts[3].Count > 0 ? DebtName(debts[3][0]) : "без долга"),
                 new Tile("Уроки",        lessons.Count == 0 ? "нет" : string.Join(", ", lessons),
                     doubles.Count > 0 ? "двойные: " + string.Join(", ", doubles) : "только в имени"),
-                new Tile("Страсть",      nameless.Count == 0 ? "—" : string.Join(", ", nameless), "сила " + maxF),
+                new Tile("Страсть",      passions.Count == 0 ? "—" : string.Join(", ", passions), "сила " + maxF),
                 new Tile("Подсознание",  subconscious.ToString(),         "уроков " + lessons.Count));
         r.Visual("Рисунок 2. Пять мест долга", () => Schemes.KrmPlaces(placeValues, places, found));
         r.Visual("Рисунок 3. Имя по буквам", () => Schemes.KrmLetters(
@@ -241,7 +241,7 @@ public sealed class Karma : NumSystem
         calc.AppendLine("Выражение:  " + Num.Trace(cn.All));
         calc.AppendLine("Душа:       " + Num.Trace(cn.Vowels));
         calc.AppendLine("Личность:   " + Num.Trace(cn.Consonants));
-        calc.AppendLine("День:       " + byDay);
+        calc.AppendLine("День:       " + day);
         calc.AppendLine("Цифры имени: " + string.Join("  ", Enumerable.Range(1, 9).Select(i => i + "×" + force[i])));
         calc.AppendLine("Нет в имени: " + (lessons.Count == 0 ? "—" : string.Join(", ", lessons)));
         calc.AppendLine("Нет и в дате: " + (doubles.Count == 0 ? "—" : string.Join(", ", doubles)));
@@ -262,16 +262,15 @@ public sealed class Karma : NumSystem
         r.Head("Уроки и сила цифр");
         foreach (var l in lessons) r.Card(b.Entry("Кармические уроки", doubles.Contains(l) ? "Двойной урок" : "Урок", "Цифра " + l), Tone.Gold);
         for (var d = 1; d <= 9; d++) r.Card(b.Entry("Сила цифр", LevelKey(force[d]), "Цифра " + d), Tone.Gold);
-        foreach (var d in nameless) r.Card(b.Entry("Скрытая страсть", "Скрытая страсть " + d), Tone.Emerald);
+        foreach (var d in passions) r.Card(b.Entry("Скрытая страсть", "Скрытая страсть " + d), Tone.Emerald);
         r.Card(b.Entry("Подсознательное «я»", "Подсознательное «я» " + subconscious), Tone.Emerald);
 
-        var latC = p.Text(Field.Latin.Key);
-        if (latC.Length > 0)
+        if (latin.Length > 0)
         {
-            var cn2 = Pythagorean.CountName(latC);
+            var cn2 = Pythagorean.CountName(latin);
             if (cn2.All > 0)
             {
-                r.Head("Латинская запись: «" + latC + "»");
+                r.Head("Латинская запись: «" + latin + "»");
                 r.Calc(null, cn2.Trace + "\nВыражение " + Num.Trace(cn2.All) + "\nДуша " + Num.Trace(cn2.Vowels)
                     + "\nЛичность " + Num.Trace(cn2.Consonants));
                 var d2 = new List<int>(); var s2 = new HashSet<int>();

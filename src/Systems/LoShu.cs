@@ -91,7 +91,7 @@ namespace Numerograph.Systems {
             // Восемь стрел
             r.Head("Стрелы", null);
             r.Visual("Рисунок 2. Восемь стрел", () => Schemes.LsArrows(cnt));
-            for (int a = 0; a < 8; a++) {
+            for (int a = 0; a < Arrows.Length; a++) {
                 int have = Arrows[a].Count(c => cnt[c] > 0);
                 bool full = have == 3, none = have == 0;
                 string k = full ? "полная" : none ? "пустая" : "неполная";
@@ -107,7 +107,7 @@ namespace Numerograph.Systems {
             r.Visual("Рисунок 4. Восемь направлений", () => Schemes.LsCompass(gua, dirs, DirName));
             r.Card(book.Entry("Девять Гуа", "Гуа " + gua), Tone.Gold);
             // The cards follow DirName order, which matches the column order in each GuaDir row.
-            for (int k = 0; k < 8; k++) r.Card(book.Entry("Восемь направлений для каждого Гуа", "Гуа " + gua + " · " + DirName[k]), Tone.Gold);
+            for (int k = 0; k < DirName.Length; k++) r.Card(book.Entry("Восемь направлений для каждого Гуа", "Гуа " + gua + " · " + DirName[k]), Tone.Gold);
             return r;
         }
     }

@@ -213,7 +213,7 @@ namespace Numerograph.Systems
             int dayR = Num.ReduceSimple(birth.Day), monR = Num.ReduceSimple(birth.Month);
             int key  = BirthKey(birth);
             int day1 = Num.Reduce(birth.Day), mon1 = Num.Reduce(birth.Month);
-            int yes  = Num.Reduce(Num.DigitSum(birth.Year));
+            int year1 = Num.Reduce(Num.DigitSum(birth.Year));
             int path = Path(birth), pathR = Num.ReduceSimple(path);
 
             int u    = Universal(Y);
@@ -232,7 +232,7 @@ namespace Numerograph.Systems
             int end1 = FirstCycleEnd[pathR], end2 = end1 + 27;
             // Index 0 is a placeholder so that the cycle number 1..3 indexes directly: month, day,
             // year.
-            var cycleNum = new[] { 0, mon1, day1, yes };
+            var cycleNum = new[] { 0, mon1, day1, year1 };
             int cycle = CycleOf(path, birth.Year, Y);
             // This assumes py is in 1..9. For Y = 2024 and py = 4 the circle opened in 2021 and
             // closes in 2029 (eraStart + 8).
@@ -263,8 +263,8 @@ namespace Numerograph.Systems
             c1.AppendLine("Ключ рождения:  " + dayR   + " + " + monR + " = " +
                           Num.Trace(dayR + monR, Num.NoMasters));
             var bd = Num.DateDigits(birth);
-            c1.AppendLine("Путь:           " + day1 + " + " + mon1 + " + " + yes + " = " +
-                          Num.Trace(day1 + mon1 + yes) +
+            c1.AppendLine("Путь:           " + day1 + " + " + mon1 + " + " + year1 + " = " +
+                          Num.Trace(day1 + mon1 + year1) +
                           "   (все цифры подряд: " + string.Join("+", bd.Where(x => x != 0)) +
                           " = " + Num.Trace(bd.Sum()) + ")");
             c1.AppendLine("Год рождения:   " + birth.Year + " — универсальный " + Universal(birth.Year) +
@@ -418,7 +418,7 @@ namespace Numerograph.Systems
             int width = labels.Max(x => x.Length) + 4;
             for (int i = 1; i <= 3; i++)
                 c.AppendLine("  " + i + "-й цикл  " + ("(" + labels[i] + "):").PadRight(width) + spans[i]);
-            c.Append("Сейчас (" + Y + "): " + Num.Ordinal[cycle].ToLowerInvariant() + " цикл, " + "число " +
+            c.Append("Сейчас (" + Y + "): " + Num.Ordinal[cycle].ToLowerInvariant() + " цикл, число " +
                      Num.Master(cycleNum[cycle]) + ".");
             r.Calc(null, c.ToString());
 
@@ -436,9 +436,9 @@ namespace Numerograph.Systems
             eras.Add(Tuple.Create((birth.Year + end1) + " · " + (birth.Year + end2), 1, "2-й и 3-й циклы", false));
             for (int k = 1; k <= 9; k++) {
                 // Years of the current circle that fall before birth are left out.
-                int y = eraStart + k - 1, with = y - birth.Year;
-                if (with >= 0) eras.Add(y == Y ? Tuple.Create(y.ToString(), k, "сейчас · " + with + " " + AgeWord(with), true)
-                                            : Tuple.Create(y.ToString(), k, with + " " + AgeWord(with), false));
+                int y = eraStart + k - 1, ageThen = y - birth.Year;
+                if (ageThen >= 0) eras.Add(y == Y ? Tuple.Create(y.ToString(), k, "сейчас · " + ageThen + " " + AgeWord(ageThen), true)
+                                               : Tuple.Create(y.ToString(), k, ageThen + " " + AgeWord(ageThen), false));
             }
             string born = birth.ToString("dd.MM.yyyy");
             r.Visual("Рисунок 5. Вехи по числам года", () => Controls.Schemes.CyMilestoneWheel(pathR, born, py, eras));

@@ -19,7 +19,7 @@ namespace Numerograph.Systems
         public override Field[] Fields => new[] { Field.Date, Field.Target };
 
         static readonly string[] Roman = { "", "I", "II", "III", "IV" };
-        static readonly string[] Pores = { "", "юность", "середина жизни", "зрелость", "старость" };
+        static readonly string[] Stages = { "", "юность", "середина жизни", "зрелость", "старость" };
         static readonly string[] MonthGen = { "", "января", "февраля", "марта", "апреля", "мая", "июня", "июля",
             "августа", "сентября", "октября", "ноября", "декабря" };
 
@@ -129,7 +129,7 @@ namespace Numerograph.Systems
             }
             r.Calc("Расчёт", w.ToString());
 
-            // Карточка 1: четыре периода жизни — итоговая таблица вершин.
+            // Четыре периода жизни — итоговая таблица вершин.
             var rows = new List<string[]>();
             for (int i = 1; i <= 4; i++)
             {
@@ -138,7 +138,7 @@ namespace Numerograph.Systems
                 int endY = d.Year + to[i];
                 rows.Add(new[]
                 {
-                    (i == cur ? "◂ " : "") + Roman[i] + " — " + Pores[i],
+                    (i == cur ? "◂ " : "") + Roman[i] + " — " + Stages[i],
                     i < 4 ? from[i] + "–" + to[i] : "с " + from[i],
                     i < 4 ? d.Year + from[i] + "–" + endY : "с " + (d.Year + from[i]),
                     Num.Master(pin[i]),
@@ -149,7 +149,7 @@ namespace Numerograph.Systems
             r.Visual("Четыре периода жизни", () => Vis.Table(
                 new[] { "Период", "Возраст", "Годы", "Пиннакл", "Вызов", "Перевал" }, rows));
 
-            // Карточка 2: схема ромба пиннаклов и вызовов.
+            // Схема ромба пиннаклов и вызовов.
             var pinDraw = new[] { pin[1], pin[2], pin[3], pin[4] };
             var chDraw = new[] { ch[1], ch[2], ch[3], ch[4] };
             var dateSub = $"{d.Day} {MonthGen[d.Month]} {d.Year}: месяц {Num.Trace(d.Month, Num.Masters)}, день {Num.Trace(d.Day, Num.Masters)}, год {d.Year} → {Num.Trace(Num.DigitSum(d.Year), Num.Masters)}";
@@ -158,17 +158,17 @@ namespace Numerograph.Systems
             r.Visual("Рисунок 2. Сроки пиннаклов по числу пути", () => Schemes.PinTiming(pathR, age));
             r.Visual("Рисунок 3. Колесо вызовов", () => Schemes.PinWheel(chDraw));
 
-            // Карточка 3: лестница периодов жизни с перевалами.
+            // Лестница периодов жизни с перевалами.
             // Перевалы по блоку «Вершины и личные годы»: за год до срока и через год после.
             int[] fromDraw = { from[1], from[2], from[3], from[4] }, toDraw = { to[1], to[2], to[3], to[4] };
             // Personal years are taken only for the three finite transitions, matching the `to`
             // boundaries.
             int[] passPy = { PersonalCycles.PersonalYear(d, d.Year + to[1]), PersonalCycles.PersonalYear(d, d.Year + to[2]), PersonalCycles.PersonalYear(d, d.Year + to[3]) };
-            // birthV is the most recent birthday on or before t, because age counts full years.
-            DateTime birthV = d.AddYears(age);
+            // lastBirthday is the most recent birthday on or before t, because age counts full years.
+            DateTime lastBirthday = d.AddYears(age);
             // The fractional part of the year is limited to 0–0.99, so ageNow never reaches the
             // next whole age because of the 365.25-day approximation.
-            double ageNow = age + Math.Max(0, Math.Min(0.99, (t - birthV).TotalDays / 365.25));
+            double ageNow = age + Math.Max(0, Math.Min(0.99, (t - lastBirthday).TotalDays / 365.25));
             r.Visual("Рисунок 5. Четыре периода на шкале возраста", () => Schemes.PinTimeline(
                 $"Четыре вершины: {d:dd.MM.yyyy}", d.Year, pathR, pinDraw, chDraw, fromDraw, toDraw, cur, ageNow, t.Year, passPy));
 
@@ -208,8 +208,8 @@ namespace Numerograph.Systems
             {
                 string period = i < 4 ? $"{d.Year + from[i]}–{d.Year + to[i]}" : "с " + (d.Year + from[i]);
                 r.Head($"{Roman[i]} период, {period}: пиннакл {Num.Master(pin[i])}, вызов {ch[i]}",
-                    Pores[i] + (i < 4 ? $", возраст {from[i]}–{to[i]}" : $", с {from[i]} лет") + (i == cur ? " · сейчас" : ""));
-                Need(r, b.Entry("Пиннакл в каждой", $"Вершина {pin[i]}", $"{Num.Ordinal[i]} пиннакл"), $"{Num.Ordinal[i]} пиннакл / вершина {pin[i]}", tone: Tone.Gold, title: $"{Num.Ordinal[i]} пиннакл ({Pores[i]}): вершина {Num.Master(pin[i])}");
+                    Stages[i] + (i < 4 ? $", возраст {from[i]}–{to[i]}" : $", с {from[i]} лет") + (i == cur ? " · сейчас" : ""));
+                Need(r, b.Entry("Пиннакл в каждой", $"Вершина {pin[i]}", $"{Num.Ordinal[i]} пиннакл"), $"{Num.Ordinal[i]} пиннакл / вершина {pin[i]}", tone: Tone.Gold, title: $"{Num.Ordinal[i]} пиннакл ({Stages[i]}): вершина {Num.Master(pin[i])}");
                 Need(r, b.Entry("Вызовы 0", ChallengeKey(i), $"Вызов {ch[i]}"), $"Вызов {ch[i]} / {ChallengeKey(i)}", tone: Tone.Rose, title: $"{ChallengeKey(i)} {ch[i]}");
                 Need(r, b.Entry("Пиннакл и вызов", $"Вызов {ch[i]}", $"Пиннакл {pin[i]}"), $"Пиннакл {pin[i]} / вызов {ch[i]}", tone: Tone.Emerald, title: $"Пара: пиннакл {Num.Master(pin[i])} и вызов {ch[i]}");
             }

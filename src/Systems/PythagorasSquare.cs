@@ -42,7 +42,7 @@ namespace Numerograph.Systems
             int total = count.Sum();
             int[] lines = Lines.Select(l => l.Sum(c => count[c])).ToArray();
             int max = lines.Max();
-            var best = Enumerable.Range(0, 8).Where(i => lines[i] == max).ToList();
+            var best = Enumerable.Range(0, Lines.Length).Where(i => lines[i] == max).ToList();
 
             var r = new Reading();
             r.Tiles(new Tile("1-е число", w1.ToString(), "сумма цифр даты"),
@@ -68,7 +68,7 @@ namespace Numerograph.Systems
             calc.AppendLine("Ряд цифр:   " + string.Join(" ", row) + "   (нули без клетки, всего " + total + ")");
             for (int c = 1; c <= 9; c++)
                 calc.AppendLine("  " + c + ": " + (count[c] == 0 ? "—" : new string((char)('0' + c), count[c])));
-            calc.Append("Линии:      " + string.Join(";  ", Enumerable.Range(0, 8).Select(i => Schemes.PsqLineName[i] + " " + lines[i])));
+            calc.Append("Линии:      " + string.Join(";  ", Enumerable.Range(0, Lines.Length).Select(i => Schemes.PsqLineName[i] + " " + lines[i])));
             r.Calc("Расчёт", calc.ToString());
 
             r.Head("Клетки", "каждая цифра и сколько раз она стоит в квадрате");

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Numerograph.Core;
 using Numerograph.Controls;
-using SectionGrid = Numerograph.Controls.Schemes;
 
 namespace Numerograph.Systems
 {
@@ -146,7 +145,7 @@ namespace Numerograph.Systems
                 + " · личность " + Num.Master(pers) + " · день " + Num.Master(day)
                 + " · зрелость " + Num.Master(ripe) + " · отношение " + Num.Master(rel);
 
-            r.Portrait("Рисунок 2. Круг девяти чисел", () => SectionGrid.PynCircle9(
+            r.Portrait("Рисунок 2. Круг девяти чисел", () => Schemes.PynCircle9(
                 hot, Num.ReduceSimple(path), masters, person));
 
             // ---- буквы имени в таблице ----
@@ -155,13 +154,13 @@ namespace Numerograph.Systems
             // letter table is handed the raw characters as entered.
             foreach (string w in Num.Words(name + " " + lat))
                 for (int i = 0; i < w.Length; i++) used.Add(w[i]);
-            r.Visual("Рисунок 1. Таблица букв", () => SectionGrid.PynLetterTable(used));
+            r.Visual("Рисунок 1. Таблица букв", () => Schemes.PynLetterTable(used));
 
             // ---- тетрактис и пентаграмма ----
-            r.Visual("Рисунок 3. Тетрактис и пентаграмма", () => SectionGrid.PynDecade(hot));
+            r.Visual("Рисунок 3. Тетрактис и пентаграмма", () => Schemes.PynDecade(hot));
 
             // ---- рисунок имени ----
-            var rows = new List<SectionGrid.PynNameRow>();
+            var rows = new List<Schemes.PynNameRow>();
             string[] nameWords = Num.Words(name);
             // With three or more words, an extra first row pairs the first and last word before
             // the full row.
@@ -173,12 +172,12 @@ namespace Numerograph.Systems
             if (latWords.Length > 0 && latWords.Any(w => w.Any(ch => Value(ch) > 0))) rows.Add(NameRow(latWords));
 
             // строка даты считается здесь же — её суммы берутся из ответа, а не повторяются
-            string[] pp = Num.Trace(dd.Sum()).Split(new[] { " → " }, StringSplitOptions.None);
+            string[] pathSteps = Num.Trace(dd.Sum()).Split(new[] { " → " }, StringSplitOptions.None);
             string dateLine = d.ToString("dd.MM.yyyy") + "  →  " + Num.Join(dd, "+") +
-                (pp.Length > 1 ? " = " + string.Join("  →  ", pp.Take(pp.Length - 1)) + "  →" : " =");
+                (pathSteps.Length > 1 ? " = " + string.Join("  →  ", pathSteps.Take(pathSteps.Length - 1)) + "  →" : " =");
             string dayLine = "день рождения " + Num.Trace(d.Day) + "  ·  отношение " + d.Day + " + " + d.Month + " = " + Num.Trace(d.Day + d.Month);
             string title = (nameWords.Length >= 3 ? nameWords[0] + " " + nameWords[nameWords.Length - 1] : string.Join(" ", nameWords)) + ": ИМЯ → ЧИСЛА";
-            r.Visual("Рисунок 4. Имя → числа", () => SectionGrid.PynNameNumbers(title, dateLine, path.ToString(), dayLine, rows));
+            r.Visual("Рисунок 4. Имя → числа", () => Schemes.PynNameNumbers(title, dateLine, path.ToString(), dayLine, rows));
 
             // ---- подсчёт ----
             StringBuilder calc = new StringBuilder();
@@ -264,9 +263,9 @@ namespace Numerograph.Systems
 
         // буквы пифагорейской методики в таблицу — со своим расчётом слова под ними;
         // слова без букв из таблицы в строку не попадают
-        private static SectionGrid.PynNameRow NameRow(string[] words)
+        private static Schemes.PynNameRow NameRow(string[] words)
         {
-            var row = new SectionGrid.PynNameRow { Label = string.Join(" ", words.Select(SectionGrid.PynCap)) };
+            var row = new Schemes.PynNameRow { Label = string.Join(" ", words.Select(Schemes.PynCap)) };
             var parts = new List<string>();
             foreach (string w in words)
             {
@@ -286,7 +285,7 @@ namespace Numerograph.Systems
 
                 int s = Num.Reduce(sum);
                 if (s == 11 || s == 22 || s == 33)
-                    parts.Add("«" + SectionGrid.PynCap(w) + "» = " + s);
+                    parts.Add("«" + Schemes.PynCap(w) + "» = " + s);
             }
             // The summary is recomputed over the whole word list so its totals match CountName and
             // do not depend on the per-word loop above.
