@@ -10,17 +10,17 @@ namespace Numerograph.Controls
 {
     public static partial class Schemes
     {
-        internal static Ellipse PcCircle(System.Windows.Controls.Canvas c, double cx, double cy, double r, Brush fill,
-                                System.Windows.Media.Color stroke, double thick, System.Windows.Media.DoubleCollection dash = null)
+        internal static Ellipse PcCircle(Canvas c, double cx, double cy, double r, Brush fill,
+                                         Color stroke, double thick, DoubleCollection dash = null)
         {
             var e = new Ellipse { Width = r*2, Height = r*2, Fill = fill, Stroke = B(stroke), StrokeThickness = thick };
             if (dash != null) e.StrokeDashArray = dash;
-            System.Windows.Controls.Canvas.SetLeft(e, cx - r); System.Windows.Controls.Canvas.SetTop(e, cy - r);
+            Canvas.SetLeft(e, cx - r); Canvas.SetTop(e, cy - r);
             c.Children.Add(e); return e;
         }
 
-        internal static Line PcLine(System.Windows.Controls.Canvas c, double x1, double y1, double x2, double y2,
-                           System.Windows.Media.Color col, double thick, System.Windows.Media.DoubleCollection dash = null, bool round = false)
+        internal static Line PcLine(Canvas c, double x1, double y1, double x2, double y2,
+                                    Color col, double thick, DoubleCollection dash = null, bool round = false)
         {
             var l = new Line { X1 = x1, Y1 = y1, X2 = x2, Y2 = y2, Stroke = B(col), StrokeThickness = thick };
             if (dash != null) l.StrokeDashArray = dash;
@@ -28,10 +28,10 @@ namespace Numerograph.Controls
             c.Children.Add(l); return l;
         }
 
-        internal static System.Windows.Shapes.Path PcPath(System.Windows.Controls.Canvas c, string data, Brush fill,
-                                                 System.Windows.Media.Color stroke, double thick, System.Windows.Media.DoubleCollection dash = null)
+        internal static Path PcPath(Canvas c, string data, Brush fill,
+                                    Color stroke, double thick, DoubleCollection dash = null)
         {
-            var p = new System.Windows.Shapes.Path { Data = Geometry.Parse(data), Fill = fill, Stroke = B(stroke), StrokeThickness = thick };
+            var p = new Path { Data = Geometry.Parse(data), Fill = fill, Stroke = B(stroke), StrokeThickness = thick };
             if (dash != null) p.StrokeDashArray = dash;
             c.Children.Add(p); return p;
         }
@@ -43,8 +43,8 @@ namespace Numerograph.Controls
         }
 
         /// <summary>Кольцевой сектор от a0 до a1 (углы, градусы).</summary>
-        internal static System.Windows.Shapes.Path PcSector(System.Windows.Controls.Canvas c, double cx, double cy, double r0, double r1,
-                                                   double a0, double a1, Brush fill, System.Windows.Media.Color stroke, double thick)
+        internal static Path PcSector(Canvas c, double cx, double cy, double r0, double r1,
+                                      double a0, double a1, Brush fill, Color stroke, double thick)
         {
             // The large-arc flag must be set once the sweep exceeds 180°, otherwise WPF draws the
             // shorter arc between the same endpoints. Angles are expected with a1 greater than a0.
@@ -56,46 +56,46 @@ namespace Numerograph.Controls
             fig.Segments.Add(new LineSegment(PcPolar(cx, cy, r0, a1), true));
             fig.Segments.Add(new ArcSegment(PcPolar(cx, cy, r0, a0), new Size(r0, r0), 0, big, SweepDirection.Counterclockwise, true));
             var geo = new PathGeometry(); geo.Figures.Add(fig);
-            var p = new System.Windows.Shapes.Path { Data = geo, Fill = fill, Stroke = B(stroke), StrokeThickness = thick };
+            var p = new Path { Data = geo, Fill = fill, Stroke = B(stroke), StrokeThickness = thick };
             c.Children.Add(p); return p;
         }
 
-        internal static System.Windows.Shapes.Path PcArc(System.Windows.Controls.Canvas c, double cx, double cy, double r,
-                                                double a0, double a1, System.Windows.Media.Color stroke, double thick)
+        internal static Path PcArc(Canvas c, double cx, double cy, double r,
+                                   double a0, double a1, Color stroke, double thick)
         {
             var fig = new PathFigure { StartPoint = PcPolar(cx, cy, r, a0), IsClosed = false, IsFilled = false };
             fig.Segments.Add(new ArcSegment(PcPolar(cx, cy, r, a1), new Size(r, r), 0, a1 - a0 > 180, SweepDirection.Clockwise, true));
             var geo = new PathGeometry(); geo.Figures.Add(fig);
-            var p = new System.Windows.Shapes.Path { Data = geo, Stroke = B(stroke), StrokeThickness = thick };
+            var p = new Path { Data = geo, Stroke = B(stroke), StrokeThickness = thick };
             c.Children.Add(p); return p;
         }
 
-        internal static void PcFrame(System.Windows.Controls.Canvas c, double w, double h)
+        internal static void PcFrame(Canvas c, double w, double h)
         {
             PcRect(c, 4, 4, w - 8, h - 8, null, PcA(112, Ink), 1.2);
             PcRect(c, 10, 10, w - 20, h - 20, null, Hair, 0.6);
         }
 
-        internal static void PcCaption(System.Windows.Controls.Canvas c, double w, double y, string s)
+        internal static void PcCaption(Canvas c, double w, double y, string s)
         {
             var t = new TextBlock { Text = s, FontSize = 11.5, FontFamily = PcSerif, FontStyle = FontStyles.Italic,
                                     Foreground = B(Dim), TextWrapping = TextWrapping.Wrap, TextAlignment = TextAlignment.Center, Width = w - 40, IsHitTestVisible = false };
-            System.Windows.Controls.Canvas.SetLeft(t, 20); System.Windows.Controls.Canvas.SetTop(t, y);
+            Canvas.SetLeft(t, 20); Canvas.SetTop(t, y);
             c.Children.Add(t);
         }
 
-        internal static System.Windows.Media.DoubleCollection PcDash(double a, double b)
-        { var d = new System.Windows.Media.DoubleCollection(); d.Add(a); d.Add(b); return d; }
+        internal static DoubleCollection PcDash(double a, double b)
+        { var d = new DoubleCollection(); d.Add(a); d.Add(b); return d; }
 
         /// <summary>Кольцо: внешний круг минус внутренний (заливка даёт полый круг).</summary>
-        internal static System.Windows.Shapes.Path PcRing(System.Windows.Controls.Canvas c, double cx, double cy, double r0, double r1, Brush fill)
+        internal static Path PcRing(Canvas c, double cx, double cy, double r0, double r1, Brush fill)
         {
             // EvenOdd fill leaves the area covered by both ellipses unfilled, so the inner circle
             // becomes a hole rather than being painted over.
             var g = new GeometryGroup { FillRule = FillRule.EvenOdd };
             g.Children.Add(new EllipseGeometry(new Point(cx, cy), r1, r1));
             g.Children.Add(new EllipseGeometry(new Point(cx, cy), r0, r0));
-            var p = new System.Windows.Shapes.Path { Data = g, Fill = fill };
+            var p = new Path { Data = g, Fill = fill };
             c.Children.Add(p); return p;
         }
 
@@ -118,9 +118,9 @@ namespace Numerograph.Controls
                 double mid = -90 + 40 * (k - 1);
                 double a0 = mid - 20, a1 = mid + 20;
                 bool hot = k == py;
-                var seg = PcSector(cv, 300, 300, 185, 262, a0, a1, hot ? (Brush)PcHotFill : (k % 2 == 1 ? null : PcDeep), hot ? Gold : Ink, hot ? 1.4 : 0.8);
+                var seg = PcSector(cv, 300, 300, 185, 262, a0, a1, hot ? PcHotFill : (k % 2 == 1 ? null : PcDeep), hot ? Gold : Ink, hot ? 1.4 : 0.8);
                 if (hot) seg.Effect = PcGlow(Gold, 18, 0.7);
-                PcSector(cv, 300, 300, 110, 185, a0, a1, hot ? (Brush)A(38, Gold) : (k % 2 == 1 ? PcDeep : null), hot ? Gold : Ink, hot ? 1.2 : 0.8);
+                PcSector(cv, 300, 300, 110, 185, a0, a1, hot ? A(38, Gold) : (k % 2 == 1 ? PcDeep : null), hot ? Gold : Ink, hot ? 1.2 : 0.8);
             }
             for (int k = 1; k <= 9; k++)
             {
@@ -136,7 +136,7 @@ namespace Numerograph.Controls
                 // 27; for k=1 y starts at 18, then steps up to 18 (already non-negative). For age
                 // 2, py 3, start is 0 and k=1 gives -9, raised to 0.
                 int y = start - 9 + (k - 1); for (; y < 0; y += 9) ;
-                var runs = new List<Tuple<string, System.Windows.Media.Color>>();
+                var runs = new List<Tuple<string, Color>>();
                 // Four ages per sector, each 9 apart, so every sector spans 36 years of this
                 // person's ages; the current age is highlighted in gold when it falls among them.
                 for (int i = 0; i < 4; i++)
@@ -176,46 +176,46 @@ namespace Numerograph.Controls
             int curYear = yearNums[curYearIdx];
             int curMonth = monthNums[month];
             PcText(cv, 360, 38, "Колесо в колесе: личный год " + curYear + ", его месяцы и дни " + CyMonGen[month], 15, Rose);
-            double ln = 640.0 / years.Length;
+            double yearW = 640.0 / years.Length;
             for (int k = 0; k < years.Length; k++)
             {
-                double x = 40 + k * ln;
+                double x = 40 + k * yearW;
                 bool hot = k == curYearIdx;
-                var rect = PcRect(cv, x, 62, ln, 34, hot ? PcHotFill : (k % 2 == 0 ? null : PcDeep), hot ? Gold : Ink, hot ? 1.4 : 0.8);
+                var rect = PcRect(cv, x, 62, yearW, 34, hot ? PcHotFill : (k % 2 == 0 ? null : PcDeep), hot ? Gold : Ink, hot ? 1.4 : 0.8);
                 if (hot) rect.Effect = PcGlow(Gold, 14, 0.8);
-                PcText(cv, x + ln / 2, 85, yearNums[k].ToString(), 16, Ink, 1, false, null, hot);
+                PcText(cv, x + yearW / 2, 85, yearNums[k].ToString(), 16, Ink, 1, false, null, hot);
                 PcText(cv, x + 4, 72, years[k].ToString(), 7.5, hot ? Gold : PcA(160, Dim), 0);
             }
             PcTextUp(cv, 31, 85, "годы", 11, Dim);
-            double yx = 40 + curYearIdx * ln, yx2 = yx + ln;
+            double yx = 40 + curYearIdx * yearW, yx2 = yx + yearW;
             // Dashed guides fan out from the current year's cell to the full width of the month
             // row below, showing the months as a magnification of that year; the month row does
             // the same for the day row.
             PcPath(cv, "M" + PcF(yx) + ",96 L40,132 M" + PcF(yx2) + ",96 L680,132", null, Gold, 0.8, PcDash(3, 3));
-            double ln2 = 640.0 / 12;
+            double monthW = 640.0 / 12;
             for (int k = 1; k <= 12; k++)
             {
-                double x = 40 + (k - 1) * ln2;
+                double x = 40 + (k - 1) * monthW;
                 bool hot = k == month;
-                var rect = PcRect(cv, x, 132, ln2, 44, hot ? PcHotFill : (k % 2 == 1 ? null : PcDeep), hot ? Gold : Ink, hot ? 1.4 : 0.8);
+                var rect = PcRect(cv, x, 132, monthW, 44, hot ? PcHotFill : (k % 2 == 1 ? null : PcDeep), hot ? Gold : Ink, hot ? 1.4 : 0.8);
                 if (hot) rect.Effect = PcGlow(Gold, 14, 0.8);
-                PcText(cv, x + ln2 / 2, 148, CyMonShort[k], 10, hot ? Ink : Dim);
-                PcText(cv, x + ln2 / 2, 168, monthNums[k].ToString(), 16, Ink, 1, false, null, hot);
+                PcText(cv, x + monthW / 2, 148, CyMonShort[k], 10, hot ? Ink : Dim);
+                PcText(cv, x + monthW / 2, 168, monthNums[k].ToString(), 16, Ink, 1, false, null, hot);
             }
-            double mx = 40 + (month - 1) * ln2, mx2 = mx + ln2;
+            double mx = 40 + (month - 1) * monthW, mx2 = mx + monthW;
             PcPath(cv, "M" + PcF(mx) + ",176 L40,222 M" + PcF(mx2) + ",176 L680,222", null, Gold, 0.8, PcDash(3, 3));
             // dayNums is indexed from 1, so its length is one more than the number of days in the
             // month; the same 1-based indexing holds for monthNums and the month lookup tables.
             int days = dayNums.Length - 1;
-            double ldx = 640.0 / days;
+            double dayW = 640.0 / days;
             for (int k = 1; k <= days; k++)
             {
-                double x = 40 + (k - 1) * ldx;
+                double x = 40 + (k - 1) * dayW;
                 bool hot = k == day;
-                var rect = PcRect(cv, x, 222, ldx, 44, hot ? PcHotFill : (k % 2 == 1 ? PcDeep : null), hot ? Gold : Ink, hot ? 1.3 : 0.6);
+                var rect = PcRect(cv, x, 222, dayW, 44, hot ? PcHotFill : (k % 2 == 1 ? PcDeep : null), hot ? Gold : Ink, hot ? 1.3 : 0.6);
                 if (hot) rect.Effect = PcGlow(Gold, 12, 0.8);
-                PcText(cv, x + ldx / 2, 237, k.ToString(), 8, hot ? Ink : Dim);
-                PcText(cv, x + ldx / 2, 257, dayNums[k].ToString(), 13, hot ? Gold : (dayNums[k] == 9 ? Rose : Ink), 1, false, null, hot);
+                PcText(cv, x + dayW / 2, 237, k.ToString(), 8, hot ? Ink : Dim);
+                PcText(cv, x + dayW / 2, 257, dayNums[k].ToString(), 13, hot ? Gold : (dayNums[k] == 9 ? Rose : Ink), 1, false, null, hot);
             }
             PcText(cv, 360, 292, "личный месяц = личный год + месяц;  личный день = личный месяц + число", 12, Ink, 1, true);
             PcText(cv, 360, 310, CyMonIn[month] + " года " + curYear + " личный месяц " + curMonth
@@ -246,25 +246,24 @@ namespace Numerograph.Controls
                 bool hot = k == cycle;
                 var rect = PcRect(cv, x1, 90, x2 - x1, 70, hot ? A(48, Gold) : (k == 2 ? PcDeep : null), hot ? Gold : Ink, hot ? 1.5 : 1);
                 if (hot) rect.Effect = PcGlow(Gold, 16, 0.7);
-                double fs = 12;
-                var h0 = PcText(cv, x1 + (x2 - x1) / 2, 112, PcSpaced(titles[k], false), fs, hot ? Gold : Rose);
+                var titleText = PcText(cv, x1 + (x2 - x1) / 2, 112, PcSpaced(titles[k], false), 12, hot ? Gold : Rose);
                 // If the letter-spaced title is wider than its cycle box, it is replaced by the
                 // plain title scaled down to fit, but never below 0.75 of 11 points.
-                if (h0 != null && h0.DesiredSize.Width > (x2 - x1 - 8))
+                if (titleText != null && titleText.DesiredSize.Width > (x2 - x1 - 8))
                 {
-                    cv.Children.Remove(h0);
-                    PcText(cv, x1 + (x2 - x1) / 2, 112, titles[k], 11 * Math.Max(0.75, (x2 - x1 - 8) / h0.DesiredSize.Width), hot ? Gold : Rose);
+                    cv.Children.Remove(titleText);
+                    PcText(cv, x1 + (x2 - x1) / 2, 112, titles[k], 11 * Math.Max(0.75, (x2 - x1 - 8) / titleText.DesiredSize.Width), hot ? Gold : Rose);
                 }
                 // Numbers above 9 are shown as the full value followed by its reduced form, e.g.
                 // "11/2".
                 string num = cycleNums[k] > 9 ? cycleNums[k] + "/" + Numerograph.Core.Num.ReduceSimple(cycleNums[k]) : cycleNums[k].ToString();
-                var h1 = PcRuns(cv, x1 + (x2 - x1) / 2, 132, 12, 1, false, null, PcR(nums[k] + "  ", Ink), PcR(num, Gold));
+                var numberText = PcRuns(cv, x1 + (x2 - x1) / 2, 132, 12, 1, false, null, PcR(nums[k] + "  ", Ink), PcR(num, Gold));
                 // The number line is scaled down proportionally to fit its box, with no lower
                 // limit on the font size.
-                if (h1 != null && h1.DesiredSize.Width > (x2 - x1 - 6))
+                if (numberText != null && numberText.DesiredSize.Width > (x2 - x1 - 6))
                 {
-                    cv.Children.Remove(h1);
-                    PcRuns(cv, x1 + (x2 - x1) / 2, 132, 12 * (x2 - x1 - 6) / h1.DesiredSize.Width, 1, false, null, PcR(nums[k] + "  ", Ink), PcR(num, Gold));
+                    cv.Children.Remove(numberText);
+                    PcRuns(cv, x1 + (x2 - x1) / 2, 132, 12 * (x2 - x1 - 6) / numberText.DesiredSize.Width, 1, false, null, PcR(nums[k] + "  ", Ink), PcR(num, Gold));
                 }
                 PcText(cv, x1 + (x2 - x1) / 2, 150, tasks[k], 11, Dim, 1, true);
             }
@@ -279,7 +278,7 @@ namespace Numerograph.Controls
             {
                 double mx = 40 + age * 7.111111111111111;
                 PcLine(cv, mx, 158, mx, 172, Gold, 2.4);
-                var tri = new System.Windows.Shapes.Polygon { Points = new PointCollection { new Point(mx - 5, 76), new Point(mx + 5, 76), new Point(mx, 84) }, Fill = B(Gold) };
+                var tri = new Polygon { Points = new PointCollection { new Point(mx - 5, 76), new Point(mx + 5, 76), new Point(mx, 84) }, Fill = B(Gold) };
                 tri.Effect = PcGlow(Gold, 10, 0.8);
                 cv.Children.Add(tri);
                 // Near the left or right edge the label alignment switches so the text stays
@@ -292,19 +291,19 @@ namespace Numerograph.Controls
             PcText(cv, 40, 268, "Конец 2-го:", 11, Ink, 0);
             // End age of the first cycle for each path number 1–9, indexed by path; index 0 is
             // unused. The second cycle always ends 27 years later.
-            int[] a2 = { 0, 27, 26, 25, 24, 23, 31, 30, 29, 28 };
+            int[] firstCycleEnd = { 0, 27, 26, 25, 24, 23, 31, 30, 29, 28 };
             for (int k = 1; k <= 9; k++)
             {
                 double x = 150 + (k - 1) * 60;
                 bool hot = k == pathR;
                 if (hot)
                 {
-                    var ov = new System.Windows.Shapes.Rectangle { Width = 44, Height = 64, RadiusX = 6, RadiusY = 6, Fill = A(38, Gold), Stroke = B(Gold), StrokeThickness = 1.2, Effect = PcGlow(Gold, 12, 0.6) };
-                    System.Windows.Controls.Canvas.SetLeft(ov, x - 22); System.Windows.Controls.Canvas.SetTop(ov, 213); cv.Children.Add(ov);
+                    var ov = new Rectangle { Width = 44, Height = 64, RadiusX = 6, RadiusY = 6, Fill = A(38, Gold), Stroke = B(Gold), StrokeThickness = 1.2, Effect = PcGlow(Gold, 12, 0.6) };
+                    Canvas.SetLeft(ov, x - 22); Canvas.SetTop(ov, 213); cv.Children.Add(ov);
                 }
                 PcText(cv, x, 228, k.ToString(), 12, hot ? Gold : Rose, 1, false, null, hot);
-                PcText(cv, x, 248, a2[k].ToString(), 11, hot ? Gold : Ink, 1, false, null, hot);
-                PcText(cv, x, 268, (a2[k] + 27).ToString(), 11, hot ? Gold : Ink, 1, false, null, hot);
+                PcText(cv, x, 248, firstCycleEnd[k].ToString(), 11, hot ? Gold : Ink, 1, false, null, hot);
+                PcText(cv, x, 268, (firstCycleEnd[k] + 27).ToString(), 11, hot ? Gold : Ink, 1, false, null, hot);
             }
             PcCaption(cv, 720, 306, "Три больших цикла жизни и их границы по числу пути; у этого человека — путь " + pathR + ".");
             return cv;
@@ -314,23 +313,23 @@ namespace Numerograph.Controls
         {
             // Russian plural form: ends in 1 except 11 takes "год", ends in 2–4 except 12–14 takes
             // "года", everything else "лет".
-            int h = n % 10, t = n % 100;
-            if (h == 1 && t != 11) return "год";
-            if (h >= 2 && h <= 4 && (t < 12 || t > 14)) return "года";
+            int last = n % 10, lastTwo = n % 100;
+            if (last == 1 && lastTwo != 11) return "год";
+            if (last >= 2 && last <= 4 && (lastTwo < 12 || lastTwo > 14)) return "года";
             return "лет";
         }
 
-        public static FrameworkElement CyLifeTape(int birthYear, int pathR, int age, int currentYear, int[] cycleNums, int end1, int end2, System.Collections.Generic.IDictionary<int, string> marks)
+        public static FrameworkElement CyLifeTape(int birthYear, int pathR, int age, int currentYear, int[] cycleNums, int end1, int end2, IDictionary<int, string> marks)
         {
             // Calendar year of the personal-year-1 cell in the first row, so that row 0 column k
             // holds personal year k+1 and the birth year falls in column pathR-1.
             int start = birthYear - (pathR - 1);
             // The tape always reaches at least age 89 and extends with the person's age, capped at
             // 98.
-            int towY = Math.Max(89, Math.Min(age, 98));
+            int lastAge = Math.Max(89, Math.Min(age, 98));
             // Rows needed to reach the last age once the first row is shifted left by pathR-1
-            // cells. Example: towY 89, pathR 5 gives (89+4)/9+1 = 11 rows.
-            int rows = (towY + pathR - 1) / 9 + 1;
+            // cells. Example: lastAge 89, pathR 5 gives (89+4)/9+1 = 11 rows.
+            int rows = (lastAge + pathR - 1) / 9 + 1;
             double h = 92 + rows * 44 + 68;
             var cv = New(740, h + 30);
             PcFrame(cv, 740, h);
@@ -349,10 +348,10 @@ namespace Numerograph.Controls
                 {
                     int year = start + 9 * r + k;
                     double x = 100 + k * 60;
-                    int idx = year - birthYear;
+                    int cellAge = year - birthYear;
                     // Cells before birth or past the last shown age are drawn only as a hairline
                     // frame with no year.
-                    if (idx < 0 || idx > towY) { PcRect(cv, x, y, 60, 44, null, Hair, 0.6); continue; }
+                    if (cellAge < 0 || cellAge > lastAge) { PcRect(cv, x, y, 60, 44, null, Hair, 0.6); continue; }
                     bool band = (r + k) % 2 == 1;
                     PcRect(cv, x, y, 60, 44, band ? PcDeep : null, PcA(176, Ink), 0.6);
                     // label stays null when there is no mark for the year, which the current-year
@@ -361,7 +360,7 @@ namespace Numerograph.Controls
                     bool cur = year == currentYear;
                     if (cur || hasMark)
                     {
-                        System.Windows.Media.Color c = cur ? Gold : Rose;
+                        Color c = cur ? Gold : Rose;
                         var rect = PcRect(cv, x + 2, y + 2, 56, 40, cur ? A(48, Gold) : null, c, 1.4);
                         if (cur) rect.Effect = PcGlow(Gold, 14, 0.8);
                         PcText(cv, x + 30, y + 19, year.ToString(), 13, c, 1, false, null, cur);
@@ -396,7 +395,7 @@ namespace Numerograph.Controls
             return cv;
         }
 
-        public static FrameworkElement CyMilestoneWheel(int pathR, string date, int py, System.Collections.Generic.IList<Tuple<string, int, string, bool>> marks)
+        public static FrameworkElement CyMilestoneWheel(int pathR, string date, int py, IList<Tuple<string, int, string, bool>> marks)
         {
             var cv = New(560, 590);
             PcFrame(cv, 560, 560);
@@ -440,7 +439,7 @@ namespace Numerograph.Controls
                     double yy = cen.Y - 1 - 13 * (hits.Count - 1);
                     foreach (var mk in hits)
                     {
-                        System.Windows.Media.Color c1 = mk.Item4 ? Gold : Ink, c2 = mk.Item4 ? Gold : Dim;
+                        Color c1 = mk.Item4 ? Gold : Ink, c2 = mk.Item4 ? Gold : Dim;
                         PcText(cv, cen.X, yy, mk.Item1, 11, c1, 1, false, null, mk.Item4);
                         PcText(cv, cen.X, yy + 12, mk.Item3, 9, c2, 1, true);
                         yy += 26;

@@ -282,17 +282,15 @@ public static partial class Schemes
         GemText(c, 360, 322, GemCaps("Авгад") + "  ·  אבג״ד", 13, Rose, 0, null, false);
         for (int r = 0; r < 22; r++)
         {
-            // The value is used as an x coordinate even though it is named y; the 22 letters run
-            // left to right, 30.5 apart.
-            double y = 40 + 30.5 * r;
+            double x = 40 + 30.5 * r;
             char cur = GemAlefbet[r];
             char next = GemAlefbet[(r + 1) % 22]; // после ת снова א
             bool hot = GemHas(nameLetters, cur);
-            GemText(c, y, 352, cur.ToString(), 19, hot ? Gold : Ink, 0, GemHebrew, false);
-            // The curve ends at y + 30.5, which is the x of the next column's top letter, so the
+            GemText(c, x, 352, cur.ToString(), 19, hot ? Gold : Ink, 0, GemHebrew, false);
+            // The curve ends at x + 30.5, which is the x of the next column's top letter, so the
             // arrow leads to where that letter stands in the row.
-            GemPath(c, $"M{GemF(y)},358 Q{GemF(y + 15.25)},376 {GemF(y + 30.5)},390", hot ? Gold : keyline, hot ? 1.4 : .9);
-            GemText(c, y + 30.5, 408, next.ToString(), 19, hot ? Gold : Rose, 0, GemHebrew, false);
+            GemPath(c, $"M{GemF(x)},358 Q{GemF(x + 15.25)},376 {GemF(x + 30.5)},390", hot ? Gold : keyline, hot ? 1.4 : .9);
+            GemText(c, x + 30.5, 408, next.ToString(), 19, hot ? Gold : Rose, 0, GemHebrew, false);
         }
         GemText(c, 360, 442, "каждая буква заменяется следующей; ת уходит в начало — א", 12, Dim, 0, null, false);
 
@@ -330,7 +328,7 @@ public static partial class Schemes
         double right = mid + need / 2;
         var sums = new List<int>();
         var atbash = new List<string>();
-        var alphaVals = new List<int>();
+        var atbashSums = new List<int>();
         int mothers = 0, doubles = 0, simples = 0;
         foreach (string w in words)
         {
@@ -346,7 +344,7 @@ public static partial class Schemes
                 // The Atbash partner is taken by the mirror index 21 - idx, the same as in the
                 // Atbash cipher table.
                 char other = GemAlefbet[21 - idx];
-                int oval = GemValues[21 - idx];
+                int otherVal = GemValues[21 - idx];
                 if (GemMothers.IndexOf(GemAlefbet[idx]) >= 0) mothers++;
                 else if (GemDoubles.IndexOf(GemAlefbet[idx]) >= 0) doubles++;
                 else simples++;
@@ -355,8 +353,8 @@ public static partial class Schemes
                 GemText(c, letterMid, 143, val.ToString(), 16, Rose);
                 GemText(c, letterMid, 167, GemSigns[idx], 15, GemKindColor(ch) == Rose ? Rose : Gold, 0, GemSymbol, false);
                 GemText(c, letterMid, 304, other.ToString(), 24, Ink, 0, GemHebrew, false);
-                GemText(c, letterMid, 327, oval.ToString(), 13.5, Dim);
-                s1 += val; s2 += oval;
+                GemText(c, letterMid, 327, otherVal.ToString(), 13.5, Dim);
+                s1 += val; s2 += otherVal;
                 atb.Append(other);
                 // A step of 58 is one 50-unit cell plus the 8-unit gap. After the last letter the
                 // extra 8 is taken back as barRight.
@@ -365,7 +363,7 @@ public static partial class Schemes
             double barRight = right + 8;
             GemPath(c, $"M{GemF(barRight)},178 L{GemF(barRight)},188 L{GemF(start)},188 L{GemF(start)},178", GemA(192, Ink), 0.9);
             GemPieces(c, (barRight + start) / 2, 209, new[] { w, "= " + s1 }, 16, Ink);
-            sums.Add(s1); atbash.Add(atb.ToString()); alphaVals.Add(s2);
+            sums.Add(s1); atbash.Add(atb.ToString()); atbashSums.Add(s2);
             // Subtracting 38 more leaves the gap between words that the width calculation allowed
             // for.
             right = barRight - 38;
@@ -384,9 +382,9 @@ public static partial class Schemes
         {
             if (p > 0) atbParts.Add("·");
             atbParts.Add(atbash[p]);
-            atbParts.Add(alphaVals[p].ToString());
+            atbParts.Add(atbashSums[p].ToString());
         }
-        if (atbash.Count > 1) { atbParts.Add("·"); atbParts.Add("вместе " + alphaVals.Sum().ToString()); }
+        if (atbash.Count > 1) { atbParts.Add("·"); atbParts.Add("вместе " + atbashSums.Sum().ToString()); }
         GemPieces(c, mid, 363, atbParts, 15, Ink);
         string role;
         if (mothers == 0 && doubles == 0)
@@ -469,9 +467,9 @@ public static partial class Schemes
         };
         int[] sums = { 13, 14, 16, 19 };
         // These are the digit sums of 13, 14, 16 and 19, in the same order as sums.
-        string[] used = { "→ 4", "→ 5", "→ 7", "→ 1" };
-        string[] words = { "труд", "мера", "смирение", "служение" };
-        string[] voice = { "лень прошлого", "злоупотреблённая свобода", "гордыня и тайная связь", "власть ради себя" };
+        string[] reductions = { "→ 4", "→ 5", "→ 7", "→ 1" };
+        string[] lessons = { "труд", "мера", "смирение", "служение" };
+        string[] causes = { "лень прошлого", "злоупотреблённая свобода", "гордыня и тайная связь", "власть ради себя" };
         // подписи секторов: x и четыре y (число, сведение, урок, причина)
         double[][] at =
         {
@@ -491,9 +489,9 @@ public static partial class Schemes
             double x = at[i][0];
             var digit = PynText(c, x, at[i][1], sums[i].ToString(), 40, current ? Gold : Rose, 'm', false, current);
             if (current) PynGlow(digit, Gold, 14, .9);
-            PynText(c, x, at[i][2], used[i], 16, current ? Gold : Ink);
-            PynText(c, x, at[i][3], words[i], 14, current ? Gold : Ink, 'm', true);
-            PynText(c, x, at[i][4], voice[i], 10, Dim);
+            PynText(c, x, at[i][2], reductions[i], 16, current ? Gold : Ink);
+            PynText(c, x, at[i][3], lessons[i], 14, current ? Gold : Ink, 'm', true);
+            PynText(c, x, at[i][4], causes[i], 10, Dim);
         }
 
         // центр колеса
@@ -529,10 +527,10 @@ public static partial class Schemes
         {
             // A has array that is null or too short leaves the remaining places unmarked rather
             // than throwing.
-            bool now = has != null && i < has.Length && has[i];
-            var edge = PynCircle(c, pt[i].X, pt[i].Y, 40, now ? PynHot : PynPaper, now ? Gold : PynInkLine, now ? 2 : 1.2);
-            if (now) PynGlow(edge, Gold, 16, .8);
-            PynText(c, pt[i].X, pt[i].Y - 2, names[i], 13, now ? Gold : Rose);
+            bool hasDebt = has != null && i < has.Length && has[i];
+            var edge = PynCircle(c, pt[i].X, pt[i].Y, 40, hasDebt ? PynHot : PynPaper, hasDebt ? Gold : PynInkLine, hasDebt ? 2 : 1.2);
+            if (hasDebt) PynGlow(edge, Gold, 16, .8);
+            PynText(c, pt[i].X, pt[i].Y - 2, names[i], 13, hasDebt ? Gold : Rose);
             PynText(c, pt[i].X, pt[i].Y + 14, spans[i], 9, Dim, 'm', true);
             if (values != null && i < values.Length)
                 PynMarked(c, pt[i].X, pt[i].Y + 29, values[i], 10, Ink, Gold, KrmDebts, 'm');
@@ -548,8 +546,8 @@ public static partial class Schemes
     /// <summary>Пара чисел долга в центре; найденное число — золотом</summary>
     private static void KrmPair(Canvas c, double y, int a, int b, ISet<int> found)
     {
-        var miu = found != null && found.Contains(a) ? Gold : Rose;
-        var out2 = found != null && found.Contains(b) ? Gold : Rose;
-        PynRich(c, 310, y, new[] { new Tuple<string, Color>(a.ToString(), miu), new Tuple<string, Color>(" · ", Rose), new Tuple<string, Color>(b.ToString(), out2) }, 14, 'm');
+        var colA = found != null && found.Contains(a) ? Gold : Rose;
+        var colB = found != null && found.Contains(b) ? Gold : Rose;
+        PynRich(c, 310, y, new[] { new Tuple<string, Color>(a.ToString(), colA), new Tuple<string, Color>(" · ", Rose), new Tuple<string, Color>(b.ToString(), colB) }, 14, 'm');
     }
 }

@@ -255,7 +255,7 @@ namespace Numerograph.Controls
             return c;
         }
 
-        // ---------------- 2. Квадрат Ло Шу ----------------
+        // ---------------- Квадрат Ло Шу ----------------
 
         /// <summary>Сетка 3×3: золотая цифра — есть в сетке; подписи сторон, областей и стихий.</summary>
         public static FrameworkElement LsSquare(int[] cnt, int gua)
@@ -302,7 +302,7 @@ namespace Numerograph.Controls
             return c;
         }
 
-        // ---------------- 3. Восемь стрел ----------------
+        // ---------------- Восемь стрел ----------------
 
         private static int LsFilled(int[] cnt, int i) { return LsArrowCells[i].Count(k => cnt[k] > 0); }
 
@@ -355,8 +355,8 @@ namespace Numerograph.Controls
                 }
                 PcText(c, px + 90, py + 220, panelT[p], 11.5, Ink, 1);
                 var runs = new List<Tuple<string, Color>>();
-                var cnt3 = p < 2 ? 3 : 2;
-                for (var k = 0; k < cnt3; k++)
+                var arrowCount = p < 2 ? 3 : 2;
+                for (var k = 0; k < arrowCount; k++)
                 {
                     var ai = p * 3 + k;
                     var f = LsFilled(cnt, ai);
@@ -371,7 +371,7 @@ namespace Numerograph.Controls
             return c;
         }
 
-        // ---------------- 6. Сетка человека ----------------
+        // ---------------- Сетка человека ----------------
 
         /// <summary>Сетка по дате: в клетке — все цифры даты, число пути (красным) и Гуа (золотом); полные стрелы проведены линиями, пустые перечислены снизу.</summary>
         public static FrameworkElement LsPersonGrid(string date, int[] dateCnt, int[] digits, int sum, int path, int gua, bool male, int guaYear)
@@ -387,16 +387,16 @@ namespace Numerograph.Controls
             cnt[gua]++;
             var empty = Enumerable.Range(1, 9).Where(k => cnt[k] == 0).ToList();
             var full = new List<string>();
-            var pend = new List<string>();
+            var emptyArrows = new List<string>();
             for (var i = 0; i < 8; i++)
             {
                 // An arrow that is full only with Gua is tagged, because dcnt lacks the Gua digit.
                 if (LsFilled(cnt, i) == 3) full.Add(LsArrowWord[i] + (LsFilled(dcnt, i) == 3 ? "" : " (с Гуа)"));
-                if (LsFilled(cnt, i) == 0) pend.Add(LsArrowWord[i] + " " + string.Join("-", LsArrowCells[i]));
+                if (LsFilled(cnt, i) == 0) emptyArrows.Add(LsArrowWord[i] + " " + string.Join("-", LsArrowCells[i]));
             }
             // The extra 20 makes room for the empty-arrows line, which is drawn only when there is
             // one.
-            double h = pend.Count > 0 ? 584 : 564;
+            double h = emptyArrows.Count > 0 ? 584 : 564;
             var c = New(640, h + 30);
             PcFrame(c, 640, h);
             PcText(c, 320, 36, PcSpaced("СЕТКА ЛО ШУ · " + date, true), 12, Rose, 1);
@@ -443,7 +443,7 @@ namespace Numerograph.Controls
                 // Row arrows are drawn near each row's bottom and column arrows near each column's
                 // left, so parallel arrows don't cover the digits. Diagonals run corner to corner
                 // beyond the grid.
-                if (i < 3) { var ly2 = 90 + i * 120 + 98.4; PcLine(c, 120, ly2, 520, ly2, PcA(0x80, col), 4, dash, true); PcText(c, 526, ly2 + 4, lbl, 11, col, 0); }
+                if (i < 3) { var ly = 90 + i * 120 + 98.4; PcLine(c, 120, ly, 520, ly, PcA(0x80, col), 4, dash, true); PcText(c, 526, ly + 4, lbl, 11, col, 0); }
                 else if (i < 6) { var lx = 140 + (i - 3) * 120 + 16.8; PcLine(c, lx, 70, lx, 470, PcA(0x80, col), 4, dash, true); PcText(c, lx, 470 + 22, lbl, 11, col, 1); }
                 else if (i == 6) { PcLine(c, 128, 102, 490, 464, PcA(0x80, col), 4, dash, true); PcText(c, 490 + 6, 464 + 14, lbl, 11, col, 0); }
                 else { PcLine(c, 512, 102, 150, 464, PcA(0x80, col), 4, dash, true); PcText(c, 150 - 6, 464 + 14, lbl, 11, col, 2); }
@@ -454,12 +454,12 @@ namespace Numerograph.Controls
             PcText(c, 320, 540,
                 (empty.Count > 0 ? "пустые клетки " + string.Join(", ", empty) : "пустых клеток нет")
                 + " · " + (full.Count > 0 ? "полные стрелы: " + string.Join(", ", full) : "полных стрел нет"), 10.5, Dim, 1);
-            if (pend.Count > 0) PcText(c, 320, 560, "пустые стрелы: " + string.Join(", ", pend), 10.5, Rose, 1);
+            if (emptyArrows.Count > 0) PcText(c, 320, 560, "пустые стрелы: " + string.Join(", ", emptyArrows), 10.5, Rose, 1);
             PcCaption(c, 640, h + 6, "Лошу-сетка: цифры даты, число пути (красным) и Гуа " + gua + " (золотом); полные стрелы проведены линиями.");
             return c;
         }
 
-        // ---------------- 7. Восемь направлений ----------------
+        // ---------------- Восемь направлений ----------------
 
         private static double LsDirAngle(string dir)
         {
