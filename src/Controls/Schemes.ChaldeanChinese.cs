@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Brush = System.Windows.Media.Brush;
-using FontFamily = System.Windows.Media.FontFamily;
 
 namespace Numerograph.Controls
 {
@@ -197,11 +195,11 @@ namespace Numerograph.Controls
                 // counted, and a count above 1 adds a "×n" badge.
                 int occurs = d.Count(ch => ch == '0' + i);
                 bool hit = occurs > 0;
-                var fill = hit ? Gold : kind > 0 ? Gold : kind < 0 ? Rose : Ink;
+                var stroke = hit ? Gold : kind > 0 ? Gold : kind < 0 ? Rose : Ink;
                 // A favourable digit always gets the deep fill. Otherwise a digit that occurs in
                 // the number gets a faint gold fill, and the rest are left unfilled.
-                var el = PcCircle(c, p.X, p.Y, 46, (Brush)(kind > 0 ? PcDeep : hit ? A(16, Gold) : null),
-                    hit ? Gold : fill, hit ? 2.2 : 1.3);
+                var el = PcCircle(c, p.X, p.Y, 46, kind > 0 ? PcDeep : hit ? A(16, Gold) : null,
+                    stroke, hit ? 2.2 : 1.3);
                 if (hit) el.Effect = PcGlow(Gold, 12, 0.75);
                 PcText(c, p.X - 14, p.Y - 6, i.ToString(), 26, hit ? Gold : Ink, glow: hit);
                 PcText(c, p.X + 16, p.Y - 8, CnNumHan[i], 18, Dim, font: PcHan);
@@ -221,17 +219,16 @@ namespace Numerograph.Controls
             }
             else
             {
-                var lead = PcText(c, 350, 320, d, d.Length > 10 ? 20 : 28, Gold, glow: true);
-                if (lead != null) lead.Effect = PcGlow(Gold, 12, 0.8);
+                PcText(c, 350, 320, d, d.Length > 10 ? 20 : 28, Gold, glow: true);
                 PcText(c, 350, 344, "число по созвучию", 12, Dim, italic: true);
                 // Only the first combination is shown in full. Up to three more are listed by
                 // name, so the centre line stays short.
-                var lc = combos != null ? combos.FirstOrDefault() : null;
-                if (lc != null)
+                var firstCombo = combos != null ? combos.FirstOrDefault() : null;
+                if (firstCombo != null)
                 {
-                    if (!string.IsNullOrEmpty(lc.Item2)) PcText(c, 350, 380, lc.Item2, 26, Rose, font: PcHan);
+                    if (!string.IsNullOrEmpty(firstCombo.Item2)) PcText(c, 350, 380, firstCombo.Item2, 26, Rose, font: PcHan);
                     string rest = combos.Count > 1 ? " · ещё " + string.Join(", ", combos.Skip(1).Take(3).Select(x => x.Item1)) : "";
-                    PcText(c, 350, 402, lc.Item1 + " — в этом числе" + rest, 12.5, Ink);
+                    PcText(c, 350, 402, firstCombo.Item1 + " — в этом числе" + rest, 12.5, Ink);
                 }
                 else PcText(c, 350, 392, "сочетаний из свода нет", 12.5, Dim);
             }
@@ -319,18 +316,18 @@ namespace Numerograph.Controls
             // This is the angle taken up by a 50px chord on the 205px circle, about 14 degrees.
             // Each arc is cut short by this much at both ends so it stops near the 50px node
             // circle instead of running through it.
-            double dd = 2 * Math.Asin(50.0 / 2 / 205) * 180 / Math.PI;
+            double trimDeg = 2 * Math.Asin(50.0 / 2 / 205) * 180 / Math.PI;
             var pt = new Point[5];
             for (int i = 0; i < 5; i++) pt[i] = PcPolar(320, 340, 205, -90 + 72 * i);
-            for (int i = 0; i < 5; i++) PcArc(c, 320, 340, 205, -90 + 72 * i + dd, -90 + 72 * (i + 1) - dd, Gold, 1.2);
+            for (int i = 0; i < 5; i++) PcArc(c, 320, 340, 205, -90 + 72 * i + trimDeg, -90 + 72 * (i + 1) - trimDeg, Gold, 1.2);
             for (int i = 0; i < 5; i++)
             {
-                var A = pt[i];
-                var B = pt[(i + 2) % 5];
-                var d = B - A;
+                var start = pt[i];
+                var end = pt[(i + 2) % 5];
+                var d = end - start;
                 d.Normalize();
-                var p = A + d * 52;
-                var q = B - d * 52;
+                var p = start + d * 52;
+                var q = end - d * 52;
                 PcLine(c, p.X, p.Y, q.X, q.Y, PcA(192, Rose), 0.9, PcDash(5, 4));
             }
 
@@ -371,28 +368,28 @@ namespace Numerograph.Controls
 
             int f = fam.Length, g = giv.Length;
             int n = f + g;
-            // Cells are placed origx apart, and the first given-name cell gets the wider gap
+            // Cells are placed step apart, and the first given-name cell gets the wider gap
             // instead. The 66 is the last cell's width. A row wider than 640 is scaled down, and
-            // cells shrink to origx − 8 so they never touch.
-            double origx = 80, gap = 110, cw = (n - 1) * origx + (g > 0 ? gap - origx : 0) + 66;
-            if (cw > 640) { double scale = 640 / cw; origx *= scale; gap *= scale; cw = 640; }
-            double chw = Math.Min(66, origx - 8);
+            // cells shrink to step − 8 so they never touch.
+            double step = 80, gap = 110, cw = (n - 1) * step + (g > 0 ? gap - step : 0) + 66;
+            if (cw > 640) { double scale = 640 / cw; step *= scale; gap *= scale; cw = 640; }
+            double chw = Math.Min(66, step - 8);
             // Aims to centre the row near x 398 but keeps it between 40 and 680. When the two
             // limits conflict, the 40px left limit wins.
             double ox = Math.Max(40, Math.Min(398 - cw / 2, 680 - cw));
             var cells = new double[n];
-            for (int i = 0; i < n; i++) cells[i] = ox + i * origx + (i >= f ? gap - origx : 0);
+            for (int i = 0; i < n; i++) cells[i] = ox + i * step + (i >= f ? gap - step : 0);
 
             for (int i = 0; i < n; i++)
             {
-                bool hi = i < f;
-                int v = hi ? fam[i] : giv[i - f];
-                string el = hi ? (famChars != null && i < famChars.Length ? famChars[i] : null) :
+                bool inSurname = i < f;
+                int v = inSurname ? fam[i] : giv[i - f];
+                string glyph = inSurname ? (famChars != null && i < famChars.Length ? famChars[i] : null) :
                                   (givChars != null && i - f < givChars.Length ? givChars[i - f] : null);
                 double x = cells[i];
                 double mx = x + chw / 2;
                 PcRect(c, x, 150, chw, 66, PcDeep, Ink, 1);
-                if (!string.IsNullOrEmpty(el)) PcText(c, mx, 197, el, 38, Ink, font: PcHan);
+                if (!string.IsNullOrEmpty(glyph)) PcText(c, mx, 197, glyph, 38, Ink, font: PcHan);
                 else PcText(c, mx, 193, v.ToString(), 26, Dim);
                 PcText(c, mx, 238, v.ToString(), 17, Rose);
             }
@@ -436,11 +433,11 @@ namespace Numerograph.Controls
                 // and the first given one. The rest are listed as the parts of the outer grid.
                 if (i == f - 1) continue;
                 if (g > 0 && i == f) continue;
-                bool hi = i < f;
-                string el = hi ? (famChars != null && i < famChars.Length ? famChars[i] : null) :
+                bool inSurname = i < f;
+                string glyph = inSurname ? (famChars != null && i < famChars.Length ? famChars[i] : null) :
                                   (givChars != null && i - f < givChars.Length ? givChars[i - f] : null);
-                int v = hi ? fam[i] : giv[i - f];
-                waiCells.Add((string.IsNullOrEmpty(el) ? "" : el + " ") + v);
+                int v = inSurname ? fam[i] : giv[i - f];
+                waiCells.Add((string.IsNullOrEmpty(glyph) ? "" : glyph + " ") + v);
             }
             PcText(c, 360, 386, "外格 внешнее = 总格 − 人格 = " + zong + " − " + ren + " = " + wai +
                 (waiCells.Count > 0 ? "  (" + string.Join(" + ", waiCells) + ")" : ""), 13, Ink);

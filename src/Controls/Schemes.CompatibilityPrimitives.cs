@@ -74,7 +74,7 @@ namespace Numerograph.Controls
                 // translucent gold fill of a highlighted node.
                 LeafCircle(ink, pt[n].X, pt[n].Y, 24, LeafHole, null, 0);
                 var node = LeafCircle(ink, pt[n].X, pt[n].Y, 24,
-                    hot ? GemA(48, Gold) : (Color?)null, hot ? Gold : LeafLineInk, hot ? 2 : 1.3);
+                    hot ? GemA(48, Gold) : null, hot ? Gold : LeafLineInk, hot ? 2 : 1.3);
                 if (hot) node.Effect = LeafGlow(Gold);
                 LeafT(ink, pt[n].X, pt[n].Y + 8, n.ToString(), 22, hot ? Gold : Rose, 1, false, false, 0);
             }
@@ -343,7 +343,7 @@ namespace Numerograph.Controls
             {
                 Text = s, FontSize = size, Foreground = B(col),
                 FontFamily = new FontFamily(bold ? "Segoe UI Semibold" : "Cambria"),
-                FontStyle = bold ? FontStyles.Normal : FontStyles.Normal,
+                FontStyle = FontStyles.Normal,
                 IsHitTestVisible = false,
                 TextAlignment = center ? TextAlignment.Center : TextAlignment.Left,
             };
@@ -423,7 +423,7 @@ namespace Numerograph.Controls
         public static void Box(Canvas c, double x, double y, double w, double h, Color fill,
             Color stroke, bool hot = false)
         {
-            var r = new System.Windows.Shapes.Rectangle
+            var r = new Rectangle
             {
                 Width = w, Height = h, RadiusX = 6, RadiusY = 6,
                 Fill = A(hot ? (byte)0x55 : (byte)0x18, fill),
@@ -562,11 +562,11 @@ namespace Numerograph.Controls
         }
 
         /// <summary>Rectangle (SVG <c>rect x y w h rx</c>).</summary>
-        internal static System.Windows.Shapes.Rectangle GemRect(Canvas c, double x, double y,
+        internal static Rectangle GemRect(Canvas c, double x, double y,
             double w, double h, Color fill, Color stroke, double thick,
             DoubleCollection dash = null, double radius = 0)
         {
-            var r = new System.Windows.Shapes.Rectangle {
+            var r = new Rectangle {
                 Width = w, Height = h, RadiusX = radius, RadiusY = radius,
                 Fill = fill.A == 0 ? null : GemBrush(fill),
                 Stroke = stroke.A == 0 ? null : GemBrush(stroke),

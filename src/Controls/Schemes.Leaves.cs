@@ -36,15 +36,15 @@ namespace Numerograph.Controls
             // Each pair joins a date node to the peak or challenge node it feeds: the first two
             // peaks take adjacent date pairs, and the two extra lines below join the first two
             // results into the third.
-            int[][] hyp = { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 1, 1 }, new[] { 2, 1 } };
-            foreach (var h in hyp)
+            int[][] feeds = { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 1, 1 }, new[] { 2, 1 } };
+            foreach (var h in feeds)
                 LeafLine(c, PinDateAt[h[0]].X, PinDateAt[h[0]].Y, PinTopAt[h[1]].X, PinTopAt[h[1]].Y, LeafLineInk, 1.0);
-            LeafLine(c, 235, 243, 310, 170, LeafLineInk, 1.0);
-            LeafLine(c, 385, 243, 310, 170, LeafLineInk, 1.0);
-            foreach (var h in hyp)
+            LeafLine(c, PinTopAt[0].X, PinTopAt[0].Y, PinTopAt[2].X, PinTopAt[2].Y, LeafLineInk, 1.0);
+            LeafLine(c, PinTopAt[1].X, PinTopAt[1].Y, PinTopAt[2].X, PinTopAt[2].Y, LeafLineInk, 1.0);
+            foreach (var h in feeds)
                 LeafLine(c, PinDateAt[h[0]].X, PinDateAt[h[0]].Y, PinLowAt[h[1]].X, PinLowAt[h[1]].Y, Rose, 0.9, new double[] { 4, 3 });
-            LeafLine(c, 235, 393, 310, 466, Rose, 0.9, new double[] { 4, 3 });
-            LeafLine(c, 385, 393, 310, 466, Rose, 0.9, new double[] { 4, 3 });
+            LeafLine(c, PinLowAt[0].X, PinLowAt[0].Y, PinLowAt[2].X, PinLowAt[2].Y, Rose, 0.9, new double[] { 4, 3 });
+            LeafLine(c, PinLowAt[1].X, PinLowAt[1].Y, PinLowAt[2].X, PinLowAt[2].Y, Rose, 0.9, new double[] { 4, 3 });
 
             PinCurve(c, 160, 290, 160, 98, 280, 98, LeafLineInk, false);
             PinCurve(c, 460, 290, 460, 98, 340, 98, LeafLineInk, false);
@@ -60,8 +60,8 @@ namespace Numerograph.Controls
             LeafT(c, 500, 336, "год", 11, Dim, 0);
             LeafT(c, 310, 282, "день", 11, Dim);
 
-            string[] ro = { "I", "II", "III", "IV" };
-            Point[] romAt = { new Point(197, 248), new Point(423, 248), new Point(348, 175), new Point(350, 86) };
+            string[] topLabel = { "I", "II", "III", "IV" };
+            Point[] topLabelAt = { new Point(197, 248), new Point(423, 248), new Point(348, 175), new Point(350, 86) };
             for (int i = 0; i < 4; i++)
             {
                 // cur is 1-based; 0 or any value outside 1–4 leaves every node unhighlighted.
@@ -70,16 +70,16 @@ namespace Numerograph.Controls
                 // A non-highlighted peak is still gold whenever the font is larger than 16, so
                 // Rose shows only for small sheets.
                 LeafT(c, PinTopAt[i].X, PinTopAt[i].Y + topSize * 0.35, tops[i], topSize, h ? Gold : topSize > 16 ? Gold : Rose);
-                LeafT(c, romAt[i].X, romAt[i].Y, ro[i], 13, h ? Gold : Ink, i == 0 ? 2 : 0);
+                LeafT(c, topLabelAt[i].X, topLabelAt[i].Y, topLabel[i], 13, h ? Gold : Ink, i == 0 ? 2 : 0);
             }
-            string[] rof = { "1", "2", "3 · главный", "4" };
-            Point[] romWr = { new Point(199, 398), new Point(421, 398), new Point(346, 471), new Point(346, 554) };
+            string[] lowLabel = { "1", "2", "3 · главный", "4" };
+            Point[] lowLabelAt = { new Point(199, 398), new Point(421, 398), new Point(346, 471), new Point(346, 554) };
             for (int i = 0; i < 4; i++)
             {
                 bool h = cur == i + 1;
                 PinNode(c, PinLowAt[i], 26, false, h);
                 LeafT(c, PinLowAt[i].X, PinLowAt[i].Y + lowSize * 0.35, lows[i], lowSize, h ? Gold : Ink);
-                LeafT(c, romWr[i].X, romWr[i].Y, rof[i], 12, h ? Gold : Rose, i == 0 ? 2 : 0);
+                LeafT(c, lowLabelAt[i].X, lowLabelAt[i].Y, lowLabel[i], 12, h ? Gold : Rose, i == 0 ? 2 : 0);
             }
             LeafTitle(c, 70, 150, "ПИННАКЛЫ", 12, Ink, true);
             LeafT(c, 70, 166, "сложение", 10, Dim, 0, true);
@@ -97,7 +97,7 @@ namespace Numerograph.Controls
             var ring = LeafCircle(c, p.X, p.Y, r, deep ? LeafDeep : (hot ? Color.FromArgb(44, Gold.R, Gold.G, Gold.B) : (Color?)null),
                 hot ? Gold : LeafLineInk, hot ? 1.8 : 1.2);
             if (hot) ring.Effect = LeafGlow(Gold);
-            LeafCircle(c, p.X, p.Y, r - 4, (Color?)null, Hair, 0.5);
+            LeafCircle(c, p.X, p.Y, r - 4, null, Hair, 0.5);
         }
 
         static void PinCurve(Canvas c, double x0, double y0, double qx, double qy, double x1, double y1, Color col, bool dash)
@@ -109,7 +109,7 @@ namespace Numerograph.Controls
             // These dash lengths are 4 and 3 divided by the 0.9 stroke thickness, because WPF dash
             // arrays are in stroke-thickness units; the visible dash matches the 4/3 pattern of
             // the straight lines.
-            if (dash) p.StrokeDashArray = new DoubleCollection { 4.444444444444445, 3.333333333333333 };
+            if (dash) p.StrokeDashArray = new DoubleCollection { 4 / 0.9, 3 / 0.9 };
             c.Children.Add(p);
         }
 
@@ -164,10 +164,10 @@ namespace Numerograph.Controls
             var frame = LeafFrame(50, 18, 460, 498, out var canvas);
             LeafTitle(canvas, 280, 38, "Девять вызовов: от нуля до восьми", 15, Gold, false);
             // EvenOdd on two concentric circles fills only the ring between radii 150 and 220.
-            var rg = new GeometryGroup { FillRule = FillRule.EvenOdd };
-            rg.Children.Add(new EllipseGeometry(new Point(280, 290), 220, 220));
-            rg.Children.Add(new EllipseGeometry(new Point(280, 290), 150, 150));
-            canvas.Children.Add(new Path { Data = rg, Fill = B(LeafDeep), IsHitTestVisible = false });
+            var ring = new GeometryGroup { FillRule = FillRule.EvenOdd };
+            ring.Children.Add(new EllipseGeometry(new Point(280, 290), 220, 220));
+            ring.Children.Add(new EllipseGeometry(new Point(280, 290), 150, 150));
+            canvas.Children.Add(new Path { Data = ring, Fill = B(LeafDeep), IsHitTestVisible = false });
             LeafCircle(canvas, 280, 290, 220, null, LeafLineInk, 1.4);
             LeafCircle(canvas, 280, 290, 150, null, LeafLineInk, 0.8);
             LeafCircle(canvas, 280, 290, 70, LeafDeep, LeafLineInk, 0.8);
@@ -185,12 +185,12 @@ namespace Numerograph.Controls
                 // ch draws the wheel with nothing highlighted.
                 for (int j = 1; j <= 4; j++) if (ch != null && ch[j - 1] == n) which.Add(j);
                 // Challenge 3 is the main one and gets bold type on its number.
-                bool v = which.Count > 0, main = which.Contains(3);
+                bool marked = which.Count > 0, main = which.Contains(3);
                 var rim = OnCircle(280, 290, 185, n, 9, -90);
-                LeafT(canvas, rim.X, rim.Y + 9, n.ToString(), 26, v ? Gold : Rose, 1, false, main);
+                LeafT(canvas, rim.X, rim.Y + 9, n.ToString(), 26, marked ? Gold : Rose, 1, false, main);
                 var mid = OnCircle(280, 290, 112, n, 9, -90);
-                LeafT(canvas, mid.X, mid.Y + 5, PinLesson[n], 13, v ? Gold : Ink, 1, true);
-                if (v)
+                LeafT(canvas, mid.X, mid.Y + 5, PinLesson[n], 13, marked ? Gold : Ink, 1, true);
+                if (marked)
                 {
                     var lab = OnCircle(280, 290, 208, n, 9, -90);
                     LeafT(canvas, lab.X, lab.Y + 3.5, (which.Count > 1 ? "вызовы " : "вызов ") + string.Join(", ", which), 9, Gold, 1, true);
@@ -225,12 +225,12 @@ namespace Numerograph.Controls
             {
                 double x0 = X(cut[i]), x1 = X(cut[i + 1]);
                 bool on = cur == i + 1;
-                LeafRect(canvas, x0, 120 + 0, x1 - x0, 60, i % 2 == 1 ? LeafDeep : (Color?)null, on ? Gold : LeafLineInk, on ? 1.6 : 1.0);
+                LeafRect(canvas, x0, 120, x1 - x0, 60, i % 2 == 1 ? LeafDeep : (Color?)null, on ? Gold : LeafLineInk, on ? 1.6 : 1.0);
                 LeafT(canvas, (x0 + x1) / 2, 150, pin[i].ToString(), 24, Gold, 1, false, on);
                 // The first three segments show a year range from birth; the fourth has no end
                 // year and reads "с" plus its first year.
-                string age = i < 3 ? (birthYear + from[i]) + "–" + (birthYear + to[i]) : "с " + (birthYear + from[i]);
-                LeafT(canvas, (x0 + x1) / 2, 170, age, 10, Dim);
+                string years = i < 3 ? (birthYear + from[i]) + "–" + (birthYear + to[i]) : "с " + (birthYear + from[i]);
+                LeafT(canvas, (x0 + x1) / 2, 170, years, 10, Dim);
                 LeafRect(canvas, x0, 180, x1 - x0, 36, null, on ? Gold : LeafLineInk, 0.8, new double[] { 3, 2 });
                 LeafT(canvas, (x0 + x1) / 2, 204, "вызов " + ch[i], 13, on ? Gold : Ink);
             }

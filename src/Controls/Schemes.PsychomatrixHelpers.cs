@@ -261,7 +261,7 @@ namespace Numerograph.Controls
 
         // ------------------------------------------------------------ Pyth leaves
 
-        public static Color PynInkLine { get { var i = Ink; return Color.FromArgb(176, i.R, i.G, i.B); } }
+        public static Color PynInkLine { get { var ink = Ink; return Color.FromArgb(176, ink.R, ink.G, ink.B); } }
         public static Brush PynPaper { get { return A(12, Ink); } }
         public static Brush PynDeep { get { return A(34, Ink); } }
         public static Brush PynHot { get { return A(64, Gold); } }
@@ -342,8 +342,8 @@ namespace Numerograph.Controls
         private static double PynBaseline(TextBlock tb)
         {
             var tf = new Typeface(tb.FontFamily, tb.FontStyle, tb.FontWeight, FontStretches.Normal);
-            var ft = new FormattedText("Hg", System.Globalization.CultureInfo.InvariantCulture,
-                System.Windows.FlowDirection.LeftToRight, tf, tb.FontSize, Brushes.Black);
+            var ft = new FormattedText("Hg", CultureInfo.InvariantCulture,
+                FlowDirection.LeftToRight, tf, tb.FontSize, Brushes.Black);
             return ft.Baseline;
         }
 
@@ -465,11 +465,11 @@ namespace Numerograph.Controls
             PynPoly(c, head, B(col), null);
         }
 
-        public static string PynCap(string w)
+        public static string PynCap(string word)
         {
             // This is an invariant capitalisation of the first letter only; the remainder is
             // lower-cased, so "ЛУНА" becomes "Луна".
-            return string.IsNullOrEmpty(w) ? w : char.ToUpperInvariant(w[0]) + w.Substring(1).ToLowerInvariant();
+            return string.IsNullOrEmpty(word) ? word : char.ToUpperInvariant(word[0]) + word.Substring(1).ToLowerInvariant();
         }
 
         // ------------------------------------------------------------ letter table

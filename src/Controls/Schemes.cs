@@ -48,19 +48,19 @@ namespace Numerograph.Controls
             GemCircle(ink, 350, 350, 150, Colors.Transparent, Hair, 0.8);
             // This is true only when both ends of a link are among the person's three numbers.
             // Such links are drawn thicker and fully opaque.
-            Func<int, int, bool> on = (a, b) => (a == mul || a == bhag || a == nam) &&
-                                                (b == mul || b == bhag || b == nam);
+            Func<int, int, bool> bothMine = (a, b) => (a == mul || a == bhag || a == nam) &&
+                                                      (b == mul || b == bhag || b == nam);
             for (int p = 0; p < AnkaFriendPairs.GetLength(0); p++)
             {
                 int a = AnkaFriendPairs[p, 0], b = AnkaFriendPairs[p, 1];
-                bool m = on(a, b);
+                bool m = bothMine(a, b);
                 GemLine(ink, AnkaX[a], AnkaY[a], AnkaX[b], AnkaY[b],
                     m ? Gold : GemA(176, Gold), m ? 2.4 : 1.1);
             }
             for (int p = 0; p < AnkaEnemyPairs.GetLength(0); p++)
             {
                 int a = AnkaEnemyPairs[p, 0], b = AnkaEnemyPairs[p, 1];
-                bool m = on(a, b);
+                bool m = bothMine(a, b);
                 GemLine(ink, AnkaX[a], AnkaY[a], AnkaX[b], AnkaY[b],
                     m ? Rose : GemA(192, Rose), m ? 2.0 : 0.9, dash);
             }
@@ -166,13 +166,13 @@ namespace Numerograph.Controls
             GemPath(ink, "M346,452 L358,464 M358,452 L346,464", Rose, 2);
             GemText(ink, 366, 463, "враг", 13, Ink, -1);
             GemText(ink, 700, 463, "дружба не всегда взаимна: читайте по строке", 12, Dim, 1);
-            string hw = "рамкой — взгляды мулянка " + mul + " на бхагьянк " + bhag + " и намянк " + nam +
-                        " и их взгляды на него";
+            string caption = "рамкой — взгляды мулянка " + mul + " на бхагьянк " + bhag + " и намянк " + nam +
+                             " и их взгляды на него";
             // When all three numbers coincide there are no off-diagonal frames, so the caption
             // changes to say the numbers are one. If only two coincide, the default caption
             // remains.
-            if (bhag == mul && nam == mul) hw = "мулянк, бхагьянк и намянк — одно число " + mul;
-            GemText(ink, 360, 488, hw, 12.5, Gold);
+            if (bhag == mul && nam == mul) caption = "мулянк, бхагьянк и намянк — одно число " + mul;
+            GemText(ink, 360, 488, caption, 12.5, Gold);
             return cv;
         }
 
@@ -183,7 +183,7 @@ namespace Numerograph.Controls
             // Only eight groups exist, for values 1–8, and the ninth column is drawn separately as
             // a fixed placeholder. A letter whose value is 9 would still be counted in tally[9]
             // but is not shown.
-            string[] low = { "AIJQY", "BKR", "CGLS", "DMT", "EHNX", "UVW", "OZ", "FP" };
+            string[] groups = { "AIJQY", "BKR", "CGLS", "DMT", "EHNX", "UVW", "OZ", "FP" };
             var tally = new int[10];
             var present = new HashSet<char>();
             // A null name is treated as an empty one. Then no column is highlighted and no counts
@@ -198,7 +198,7 @@ namespace Numerograph.Controls
                 if (v >= 1 && v <= 9) { tally[v]++; present.Add(ch); }
             }
             GemText(ink, 360, 36, GemCaps("Халдейская таблица букв"), 14, Rose);
-            for (int n = 0; n < 8; n++)
+            for (int n = 0; n < groups.Length; n++)
             {
                 double x = 50 + 70 * n, mx = x + 35;
                 bool m = tally[n + 1] > 0;
@@ -207,9 +207,9 @@ namespace Numerograph.Controls
                 if (m && t != null) t.Effect = GemGlow(Gold, 12, 0.85);
                 GemText(ink, mx, 117, AnkaSym[n + 1], 16, Gold, 0, GemSymbol);
                 GemRect(ink, x, 96, 70, 170, Colors.Transparent, GemA(192, Ink), 0.9);
-                for (int k = 0; k < low[n].Length; k++)
+                for (int k = 0; k < groups[n].Length; k++)
                 {
-                    char ch = low[n][k];
+                    char ch = groups[n][k];
                     bool h = present.Contains(ch);
                     if (h) GemRect(ink, mx - 15, 128 + 24 * k, 30, 24, GemA(48, Gold), Colors.Transparent, 0, null, 4);
                     GemText(ink, mx, 146 + 24 * k, ch.ToString(), 20, h ? Gold : Ink);
@@ -237,20 +237,20 @@ namespace Numerograph.Controls
             Canvas ink;
             var cv = GemSheet(14, 14, 692, height - 14, out ink);
             GemText(ink, 360, 36, GemCaps(title), 13, Rose);
-            string rm = AnkaRelation(mul, bhag, look), rn = AnkaRelation(bhag, nam, look),
-                   rw = AnkaRelation(mul, nam, look);
+            string relMulBhag = AnkaRelation(mul, bhag, look), relBhagNam = AnkaRelation(bhag, nam, look),
+                   relMulNam = AnkaRelation(mul, nam, look);
             // A number's circle turns Rose when any link touching it is hostile. The mul circle
             // always stays Gold.
-            Color wire = Gold, wireB = rm == "вражда" || rn == "вражда" ? Rose : Gold,
-                  wireNm = rw == "вражда" || rn == "вражда" ? Rose : Gold;
-            AnkaLink(ink, 228, 282, 160, rm);
-            AnkaLink(ink, 438, 492, 160, rn);
-            AnkaBig(ink, 150, "мулянк", mul, mulTrace, wire);
-            AnkaBig(ink, 360, "бхагьянк", bhag, bhagTrace, wireB);
-            AnkaBig(ink, 570, "намянк", nam, namTrace, wireNm);
+            Color toneMul = Gold, toneBhag = relMulBhag == "вражда" || relBhagNam == "вражда" ? Rose : Gold,
+                  toneNam = relMulNam == "вражда" || relBhagNam == "вражда" ? Rose : Gold;
+            AnkaLink(ink, 228, 282, 160, relMulBhag);
+            AnkaLink(ink, 438, 492, 160, relBhagNam);
+            AnkaBig(ink, 150, "мулянк", mul, mulTrace, toneMul);
+            AnkaBig(ink, 360, "бхагьянк", bhag, bhagTrace, toneBhag);
+            AnkaBig(ink, 570, "намянк", nam, namTrace, toneNam);
             // Friendship or sameness between mul and nam is shown in Gold, enmity in Rose, and
             // "полудружба" or "ровно" in Dim.
-            Color arc = rw == "вражда" ? Rose : (rw == "одно" || rw == "дружба" ? Gold : Dim);
+            Color arc = relMulNam == "вражда" ? Rose : (relMulNam == "одно" || relMulNam == "дружба" ? Gold : Dim);
             GemPath(ink, "M150,280 Q360,338 570,280", arc, 1.2,
                 new DoubleCollection { 6, 4 });
             GemText(ink, 360, 298, arcText, 12.5, arc);
@@ -299,37 +299,37 @@ namespace Numerograph.Controls
         {
             // Both lists have nine entries so they can be indexed by d from 0 to 8. The ninth
             // entry is empty because no letter maps to 9.
-            string[] gr = { "AIJQY", "BKR", "CGLS", "DMT", "EHNX", "UVW", "OZ", "FP", "" };
+            string[] latin = { "AIJQY", "BKR", "CGLS", "DMT", "EHNX", "UVW", "OZ", "FP", "" };
             string[] ru = { "АИЙЫЯ", "БКР", "ГЛСЦЧШЩ", "ДМТ", "ЕНХЭ", "ВУЮ", "ЁЖЗО", "ПФ", "" };
             var cv = New(740, 424);
             PynRect(cv, 6, 6, 728, 412, null, Hair);
             PynText(cv, 370, 34, "ХАЛДЕЙСКАЯ ТАБЛИЦА: ЛАТИНИЦА И КИРИЛЛИЦА ПО ЗВУКУ", 17, Gold, 'm');
-            var hair = Color.FromArgb(176, Gold.R, Gold.G, Gold.B);
+            var groupLine = Color.FromArgb(176, Gold.R, Gold.G, Gold.B);
             for (int d = 0; d < 9; d++)
             {
                 int n = d + 1;
                 double x = 34 + 74 * d, cx = x + 37;
-                bool mine = n == nameN, bearer = n == birthN;
-                var dot = PynRect(cv, x, 54, 74, 34, mine || bearer ? PynHot : PynDeep,
-                                  mine || bearer ? Gold : PynInkLine, mine ? 2 : 1);
-                if (mine) PynGlow(dot, Gold, 14, 0.8);
-                PynText(cv, cx, 77, n.ToString(), 19, mine || bearer ? Gold : Rose, 'm', false, true);
+                bool mine = n == nameN, isBirth = n == birthN;
+                var box = PynRect(cv, x, 54, 74, 34, mine || isBirth ? PynHot : PynDeep,
+                                  mine || isBirth ? Gold : PynInkLine, mine ? 2 : 1);
+                if (mine) PynGlow(box, Gold, 14, 0.8);
+                PynText(cv, cx, 77, n.ToString(), 19, mine || isBirth ? Gold : Rose, 'm', false, true);
                 PynText(cv, cx, 110, ChdGlyph[n], 16, Gold, 'm', false, false, 0, PynSymFont);
-                PynText(cv, cx, 124, ChdPlanet[n], 9.5, mine || bearer ? Gold : Dim, 'm');
-                PynRect(cv, x, 132, 74, 120, null, hair, 0.8);
-                for (int i = 0; i < gr[d].Length; i++)
-                    ChdLetter(cv, cx, 154 + 23 * i, gr[d][i], 18, hot);
-                PynRect(cv, x, 258, 74, 120, null, hair, 0.8);
-                string cy = ru[d];
+                PynText(cv, cx, 124, ChdPlanet[n], 9.5, mine || isBirth ? Gold : Dim, 'm');
+                PynRect(cv, x, 132, 74, 120, null, groupLine, 0.8);
+                for (int i = 0; i < latin[d].Length; i++)
+                    ChdLetter(cv, cx, 154 + 23 * i, latin[d][i], 18, hot);
+                PynRect(cv, x, 258, 74, 120, null, groupLine, 0.8);
+                string cyr = ru[d];
                 // Groups longer than five letters, here the seven-letter third Cyrillic group, are
                 // split into two columns of alternating letters. Otherwise they would overflow the
                 // 120 px box.
-                if (cy.Length > 5)
-                    for (int i = 0; i < cy.Length; i++)
-                        ChdLetter(cv, cx + (i % 2 == 0 ? -14 : 14), 280 + 26 * (i / 2), cy[i], 17, hot);
+                if (cyr.Length > 5)
+                    for (int i = 0; i < cyr.Length; i++)
+                        ChdLetter(cv, cx + (i % 2 == 0 ? -14 : 14), 280 + 26 * (i / 2), cyr[i], 17, hot);
                 else
-                    for (int i = 0; i < cy.Length; i++)
-                        ChdLetter(cv, cx, 278 + 22 * i, cy[i], 17, hot);
+                    for (int i = 0; i < cyr.Length; i++)
+                        ChdLetter(cv, cx, 278 + 22 * i, cyr[i], 17, hot);
             }
             PynText(cv, 663, 184, "не", 10, Rose, 'm', true);
             PynText(cv, 663, 198, "присваи-", 10, Rose, 'm', true);
@@ -440,17 +440,15 @@ namespace Numerograph.Controls
                 char om = ChdOmen[n - 10];
                 Color tone = om == 'G' ? Gold : (om == 'R' ? Rose : Ink);
                 Brush paint = om == 'G' ? A(38, Gold) : (om == 'R' ? A(34, Rose) : PynPaper);
-                bool compRow = n == compound, dayRow = n == dayCompound;
-                var sq = PynRect(cv, x, y, 68, 54, compRow ? A(85, Gold) : paint,
-                                 (compRow || dayRow) ? Gold : Color.FromArgb(192, tone.R, tone.G, tone.B),
-                                 compRow ? 2.2 : (dayRow ? 1.6 : 1),
-                                 dayRow && !compRow ? PynDash(1.6, 4, 3) : null);
-                if (compRow) PynGlow(sq, Gold, 16, 0.85);
+                bool isCompound = n == compound, isDayCompound = n == dayCompound;
+                var sq = PynRect(cv, x, y, 68, 54, isCompound ? A(85, Gold) : paint,
+                                 (isCompound || isDayCompound) ? Gold : Color.FromArgb(192, tone.R, tone.G, tone.B),
+                                 isCompound ? 2.2 : (isDayCompound ? 1.6 : 1),
+                                 isDayCompound && !isCompound ? PynDash(1.6, 4, 3) : null);
+                if (isCompound) PynGlow(sq, Gold, 16, 0.85);
                 var parts = ChdCompName[n - 10].Split('|');
-                // Both branches give y + 23, so the number sits in the same place whether the name
-                // takes one line or two.
-                PynText(cv, x + 34, parts.Length > 1 ? y + 23 : y + 23, n.ToString(), 19,
-                        compRow ? Gold : tone, 'm', false, true);
+                PynText(cv, x + 34, y + 23, n.ToString(), 19,
+                        isCompound ? Gold : tone, 'm', false, true);
                 if (parts.Length > 1)
                 {
                     PynText(cv, x + 34, y + 37, parts[0], 8.5, Ink);
